@@ -170,7 +170,7 @@ public class KeyCommands : MonoBehaviour
                         "\nMUSIC " +
                         (Settings.CheckSettingBool (Settings.Setting.Music) ? "ON" : "OFF"));
                 }
-                else if (commands[i].Setting != Settings.Setting.null_setting)
+                else if (commands[i].Setting != Settings.Setting.Null)
                 {
                     Settings.SetSetting (
                         commands[i].Setting,

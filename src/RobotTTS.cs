@@ -751,7 +751,7 @@ public class RobotTTS : MonoBehaviour {
         return 0;
     }
 
-    public void Speak(string s, float pitch, float pan, bool doGlitch, int p) {
+    public void Speak(string s, float pitch, float pan, bool doGlitch = false, int p = 0) {
         // The rule tables only know upper-case letters, so the text is upper-cased first. The
         // original text is passed along for listeners. A null s throws here.
         SpeakPh(phEncode(s.ToUpper()), pitch, pan, doGlitch, p, s);
@@ -768,7 +768,7 @@ public class RobotTTS : MonoBehaviour {
     /// <param name="doGlitch">Whether or not to glitch the speech</param>
     /// <param name="p">Speech with higher priority will interrupt all speech under the same tag of a lower priority.</param>
     /// <param name="text">Optional parameter to specify a readable version of the spoken text</param>
-    public void SpeakPh(string s, float pitch, float pan, bool doGlitch, int p, string text) {
+    public void SpeakPh(string s, float pitch, float pan, bool doGlitch, int p, string text = "") {
         // New speech is refused only while this instance is speaking at a higher priority than p.
         // An equal or higher p stops the current clip and coroutine. Note that the end events are
         // not raised on this path.

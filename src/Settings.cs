@@ -59,11 +59,12 @@ public class Settings : MonoBehaviour
         {
             DontDestroyOnLoad(gameObject);
             __instance = this;
+            // Made before loading, since a new shuffle of the game order clears its mask in it.
+            if (settingLookup == null)
+                settingLookup = new Dictionary<Setting, float>();
             loadOptions();
             // Missing keys get defaults after loading, so old save files gain new settings without
             // losing stored ones.
-            if (settingLookup == null)
-                settingLookup = new Dictionary<Setting, float>();
             if (!settingLookup.ContainsKey(Setting.Flashing))
                 settingLookup[Setting.Flashing] = 1;
             if (!settingLookup.ContainsKey(Setting.Sound))

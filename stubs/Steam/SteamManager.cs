@@ -1,0 +1,21 @@
+// Stand-in for the Steamworks SteamManager component. Steam can't be had here: Initialized is true
+// while an awoken SteamManager is alive (destroy it to play without Steam), and its Update runs the
+// callbacks that SteamHandler queued, as the real one runs Steam's.
+using UnityEngine;
+
+public class SteamManager : MonoBehaviour
+{
+    private static SteamManager instance;
+
+    public static bool Initialized { get { return instance != null; } }
+
+    private void Awake()
+    {
+        if (instance == null) instance = this;
+    }
+
+    private void Update()
+    {
+        if (instance == this) SteamHandler.RunCallbacks();
+    }
+}
