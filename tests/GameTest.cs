@@ -79,6 +79,26 @@ namespace Tests
             return all.Length > 0 ? all[0] : null;
         }
 
+        /// <summary>Runs frames until the condition holds, at most the seconds given.</summary>
+        protected static void WaitFor(Func<bool> condition, float seconds = 10f)
+        {
+            for (float t = 0; t < seconds && !condition(); t += Engine.FrameSeconds) Engine.Frame();
+            Assert.True(condition(), "waited " + seconds + " s");
+        }
+
+        /// <summary>A private field of a component, as a test reads the state it can't see.</summary>
+        protected static T Field<T>(object target, string name)
+        {
+            for (Type t = target.GetType(); t != null; t = t.BaseType)
+            {
+                System.Reflection.FieldInfo f = t.GetField(name, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.DeclaredOnly);
+                if (f != null) return (T)f.GetValue(target);
+            }
+            throw new MissingFieldException(target.GetType().Name, name);
+        }
+
+        protected static string Info() { return Field<TMPro.TMP_Text>(Find<Navigation>(), "InfoBox").text; }
+
         protected static void NoErrors() { Assert.Empty(Engine.Errors); }
     }
 }

@@ -108,13 +108,12 @@ namespace Host
             Obj("WebCamCapture").Add<WebCamCapture>("Webcam", Assets.StaticWebcam);
             GameObject line = Obj("WebCamView", null, 0, 0, 1);
             line.Add<LineRenderer>("m_Material", new Material(Shader.Find("Sprites")) { mainTexture = new Texture2D(4, 4) });
-            WebCam webCam = line.Add<WebCam>("webcam", Assets.StaticWebcam);
+            line.Add<WebCam>("webcam", Assets.StaticWebcam);
 
             Obj("Sentinals").Add<GameSettingsSentinal>("sentinalSettings", new[]
             {
                 new GameSettingsSentinal.Sentinal { component = audio.GetComponent<Audio>(), setting = Settings.Setting.Sound },
                 new GameSettingsSentinal.Sentinal { component = generator, setting = Settings.Setting.Music },
-                new GameSettingsSentinal.Sentinal { component = webCam, setting = Settings.Setting.WebCam },
             });
             Obj("HideCaption").Add<HideOnKeyDown>("key", KeyCode.Tab, "objects", new[] { caption });
             Obj("SteamManager").AddComponent<SteamManager>();
