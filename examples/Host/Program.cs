@@ -30,6 +30,7 @@ namespace Host
             Assets.Reset();
             SceneManager.Builders.Clear();
             MenuScenes.Register(SceneManager.Builders);
+            GamePlayScene.Register(SceneManager.Builders);
             SceneManager.LoadScene("Main");
             Engine.Frame();
         }
