@@ -108,8 +108,18 @@ public class Settings : MonoBehaviour
 
 
 
+    /// <summary>
+    /// Uploads each stat to the leaderboard of its name: Time as whole seconds, the counts as they
+    /// are.
+    /// </summary>
     internal static void SynchStats()
     {
+        string player = CheckString(StringSetting.PlayerName);
+        SteamHandler.uploadScore(Setting.Time.ToString(), Mathf.FloorToInt(CheckSetting(Setting.Time) * 3600f), player);
+        foreach (Setting s in new[] { Setting.Wins, Setting.Games, Setting.Balls })
+        {
+            SteamHandler.uploadScore(s.ToString(), Mathf.RoundToInt(CheckSetting(s)), player);
+        }
     }
 
     /// <summary>

@@ -26,6 +26,7 @@ namespace Host
             builders["Title"] = () => Title(false);
             builders["Credits"] = () => Title(true);
             builders["Stats"] = Stats;
+            builders["LeaderBoard"] = LeaderBoard;
         }
 
         static KeyCommand Command(KeyCode key, string description, Settings.Setting setting = Settings.Setting.Null,
@@ -183,6 +184,20 @@ namespace Host
             TMP_Text text = stats.AddComponent<TMP_Text>();
             text.text = "{0} game{3} won\n{1} game{4} lost\n{2} hours played";
             stats.AddComponent<StatsDisplay>();
+        }
+    
+        /// <summary>The boards in turn, the time board first; any of Title's inputs goes back.</summary>
+        static void LeaderBoard()
+        {
+            GameObject board = Obj("LeaderBoard");
+            board.AddComponent<Navigator>();
+            board.Add<TitleScreen>("credits", true);
+            TMP_Text heading = Text("Heading", string.Empty, board.transform, 0, 4);
+            TMP_Text[] scores = new TMP_Text[5];
+            for (int i = 0; i < scores.Length; i++) scores[i] = Text("Score" + i, string.Empty, board.transform, 0, 2 - i, false);
+            board.Add<LeaderBoard>("Heading", heading, "ScoreDisplay", scores,
+                "tableId", new[] { "Time", "Wins", "Games", "Balls" },
+                "tableName", new[] { "HOURS PLAYED", "GAMES WON", "GAMES PLAYED", "BALLS LOST" });
         }
     }
 }
