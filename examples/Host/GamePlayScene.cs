@@ -8,7 +8,8 @@ namespace Host
     /// <summary>
     /// The solitaire table: seven columns, four foundations, the stock and the waste, the radical
     /// stack, the card and dropper prefabs and the pointer. Columns sit 2 apart from x -6, with the
-    /// stock, waste, radical stack and foundations along y 4.
+    /// stock, waste, radical stack and foundations along y 4. The pointer hides with the table while a
+    /// bonus game plays.
     /// </summary>
     public static class GamePlayScene
     {
@@ -85,7 +86,7 @@ namespace Host
                 "table", table, "pf_Card", card, "pf_Dropper", dropper.GetComponent<Rigidbody2D>(), "columns", columns, "aces", aces,
                 "deckBottom", stock, "deckTop", waste, "completeMsg", complete, "BG", bg);
 
-            GameObject pointer = Pointer(null);
+            GameObject pointer = Pointer(table.transform);
             pointer.Add<CardMouse>("Waiting", new Sprite("Waiting"), "Pointer", new Sprite("Pointer"));
 
             GameObject unlock = Obj("Unlock");

@@ -168,7 +168,7 @@ namespace Host
                 title.Add<TitleScreen>("credits", true);
                 return;
             }
-            Text("TitleText", "RADICAL SOLITAIRE", title.transform, 0, 3);
+            Text("TitleText", "RADICAL SOLITAIRE", title.transform, 0, 3).gameObject.Add<AnimateSin>("play", new Vector2(0, 0.3f), "speed", 2f);
             Text("PlayText", "FIRE TO PLAY  SPACE FOR SCORES  ESCAPE TO QUIT", title.transform, 0, -3);
             Walls(title.transform, 8, 4.5f);
             GameObject ball = Obj("Ball", title.transform);

@@ -31,6 +31,8 @@ namespace Host
             SceneManager.Builders.Clear();
             MenuScenes.Register(SceneManager.Builders);
             GamePlayScene.Register(SceneManager.Builders);
+            BonusScenes.Register(SceneManager.Builders);
+            BonusScenes.LayerCollisions();
             SceneManager.LoadScene("Main");
             Engine.Frame();
         }
