@@ -139,10 +139,17 @@ namespace Tests
             Card eight = Give(Top(columns[5]), 13 + 7);
             Card seven = Give(Top(columns[1]), 6);
             Card under = columns[1].GetComponentsInChildren<Card>()[0];
+            List<string> spoken = new List<string>();
+            RobotTTS.onGlobalSpeak += ph => spoken.Add(ph);
             Drag(seven.transform.position, eight.transform.position);
             Assert.Equal(7, columns[5].CardCount);
             Assert.Same(columns[5], seven.Stack);
             WaitFor(() => under.Revealed, 1f);
+            AudioSource[] channels = Find<Audio>().GetComponentsInChildren<AudioSource>();
+            Assert.Equal("music", channels[0].clip.name);
+            Assert.StartsWith("cardFlip", channels[1].clip.name);
+            Assert.Equal(new[] { "cardPlace", "cardReturn" }, channels.Skip(2).Select(c => c.clip.name));
+            WaitFor(() => spoken.Contains("uh") && spoken.Contains("v"), 2f);
 
             Card king = Give(Top(columns[4]), 51);
             Drag(king.transform.position, aces[1].transform.position);
