@@ -147,8 +147,8 @@ namespace Tests
             WaitFor(() => under.Revealed, 1f);
             AudioSource[] channels = Find<Audio>().GetComponentsInChildren<AudioSource>();
             Assert.Equal("music", channels[0].clip.name);
-            Assert.Equal(new[] { "cardReturn", "cardPlace" }, channels.Skip(1).Take(2).Select(c => c.clip.name));
-            Assert.StartsWith("cardFlip", channels[3].clip.name);
+            // Four sounds on three effect channels: the pick-up's was the first cut off.
+            Assert.Equal(new[] { "cardFlip", "cardPlace", "cardReturn" }, channels.Skip(1).Select(c => c.clip.name.TrimEnd('0', '1')).OrderBy(n => n));
             WaitFor(() => spoken.Contains("uh") && spoken.Contains("v"), 2f);
 
             Card king = Give(Top(columns[4]), 51);
