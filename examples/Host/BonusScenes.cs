@@ -46,11 +46,6 @@ namespace Host
             return root;
         }
 
-        static void Box(GameObject go, float w, float h, bool trigger, float offsetX = 0, float offsetY = 0)
-        {
-            go.Add<BoxCollider2D>("size", new Vector2(w, h), "isTrigger", trigger, "offset", new Vector2(offsetX, offsetY));
-        }
-
         static Rigidbody2D Body(GameObject go, bool kinematic, float mass = 1f)
         {
             return go.Add<Rigidbody2D>("isKinematic", kinematic, "mass", mass);

@@ -170,7 +170,11 @@ namespace Host
             }
             Text("TitleText", "RADICAL SOLITAIRE", title.transform, 0, 3).gameObject.Add<AnimateSin>("play", new Vector2(0, 0.3f), "speed", 2f);
             Text("PlayText", "FIRE TO PLAY  SPACE FOR SCORES  ESCAPE TO QUIT", title.transform, 0, -3);
-            Walls(title.transform, 8, 4.5f);
+            GameObject walls = Obj("Walls", title.transform);
+            Box(walls, 1, 11, true, -8);
+            Box(walls, 1, 11, true, 8);
+            Box(walls, 18, 1, true, 0, 4.5f);
+            Box(walls, 18, 1, true, 0, -4.5f);
             GameObject ball = Obj("Ball", title.transform);
             ball.Add<Rigidbody2D>("isKinematic", true);
             ball.Add<CircleCollider2D>("radius", 0.25f, "isTrigger", true);

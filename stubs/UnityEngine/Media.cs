@@ -160,7 +160,6 @@ namespace UnityEngine
         /// <summary>Plays for its duration of scaled time.</summary>
         public bool isPlaying { get { return Time.scaledTime < playingUntil; } }
         public void Play() { playingUntil = Time.scaledTime + duration; }
-        public void Stop() { playingUntil = -1; }
 
         void IPlayOnAwake.Activated()
         {

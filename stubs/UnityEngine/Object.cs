@@ -104,8 +104,6 @@ namespace UnityEngine
             get { return transform.parent != null ? transform.parent.gameObject.sceneData : ownScene; }
         }
 
-        public SceneManagement.Scene scene { get { return new SceneManagement.Scene(sceneData); } }
-
         public bool activeSelf { get { return active; } }
 
         public bool activeInHierarchy
@@ -236,7 +234,6 @@ namespace UnityEngine
         public Quaternion localRotation { get { return m_LocalRotation; } set { m_LocalRotation = value; } }
         public Vector3 localScale { get { return m_LocalScale; } set { m_LocalScale = value; } }
         public int childCount { get { return children.Count; } }
-        public Transform GetChild(int index) { return children[index]; }
         public Transform root { get { return parentTransform == null ? this : parentTransform.root; } }
 
         public Transform parent

@@ -23,9 +23,6 @@ namespace UnityEngine
     public struct RaycastHit
     {
         public Collider collider { get; internal set; }
-        public Vector3 point { get; internal set; }
-        public float distance { get; internal set; }
-        public Transform transform { get { return collider.transform; } }
     }
 
     public static class Physics
@@ -50,7 +47,7 @@ namespace UnityEngine
                 {
                     best = t;
                     found = true;
-                    hitInfo = new RaycastHit { collider = box, distance = t, point = origin + direction * t };
+                    hitInfo = new RaycastHit { collider = box };
                 }
             }
             return found;
@@ -158,7 +155,6 @@ namespace UnityEngine
         public Collider2D collider { get; internal set; }
         public Rigidbody2D rigidbody { get; internal set; }
         public GameObject gameObject { get { return collider.gameObject; } }
-        public Transform transform { get { return collider.transform; } }
         public ContactPoint2D GetContact(int index) { return contact; }
     }
 

@@ -30,7 +30,6 @@ namespace UnityEngine.SceneManagement
         internal readonly SceneData data;
         internal Scene(SceneData data) { this.data = data; }
         public string name { get { return data?.name; } }
-        public bool IsValid() { return data != null; }
     }
 
     public static class SceneManager
