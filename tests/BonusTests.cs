@@ -258,8 +258,8 @@ namespace Tests
 
         void Pick(MatchGameMouse mouse, Card c)
         {
-            Vector3 d = c.transform.position - mouse.transform.position;
-            Play(Mouse(d.x / 0.4f, d.y / 0.4f), "button Fire1");
+            MoveTo(c.transform.position, mouse);
+            Play("button Fire1");
         }
 
         [Fact]

@@ -39,11 +39,11 @@ namespace Tests
 
         protected static Card Top(CardStack s) { return s.GetComponentsInChildren<Card>().LastOrDefault(); }
 
-        /// <summary>Moves the pointer there with the mouse axes, one frame.</summary>
-        protected void MoveTo(Vector3 target)
+        /// <summary>Moves the pointer (the table's, unless another is given) there with the mouse axes, one frame.</summary>
+        protected void MoveTo(Vector3 target, Component pointer = null)
         {
             float step = Engine.FrameSeconds * Settings.CheckSetting(Settings.Setting.MouseSense);
-            Vector3 d = target - mouse.transform.position;
+            Vector3 d = target - (pointer ?? mouse).transform.position;
             Play(string.Format(System.Globalization.CultureInfo.InvariantCulture, "mouse {0} {1}", d.x / step, d.y / step));
         }
 
