@@ -1,6 +1,8 @@
 // Stand-in for the Steamworks SteamManager component. Steam can't be had here: Initialized is true
-// while an awoken SteamManager is alive (destroy it to play without Steam), and its Update runs the
-// callbacks that SteamHandler queued, as the real one runs Steam's.
+// while an awoken SteamManager is alive, unless the environment variable NO_STEAM is set (as when the
+// Steam client isn't running), and its Update runs the callbacks that SteamHandler queued, as the
+// real one runs Steam's.
+using System;
 using UnityEngine;
 
 public class SteamManager : MonoBehaviour
@@ -11,7 +13,7 @@ public class SteamManager : MonoBehaviour
 
     private void Awake()
     {
-        if (instance == null) instance = this;
+        if (instance == null && Environment.GetEnvironmentVariable("NO_STEAM") == null) instance = this;
     }
 
     private void Update()

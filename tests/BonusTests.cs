@@ -24,11 +24,9 @@ namespace Tests
             player = Top(waste);
             firstId = player.Id;
             MoveTo(player.transform.position);
-            Input.Press("Fire1");
-            Engine.Frame();
+            Play("button Fire1 down");
             MoveTo(radical.transform.position);
-            Input.Release("Fire1");
-            Engine.Frame();
+            Play("button Fire1 up");
         }
 
         /// <summary>Every game unlocked, all but this one switched off; the game loads behind its quote.</summary>

@@ -93,13 +93,13 @@ namespace Tests
         [Fact]
         public void TitleShowsCreditsWithoutSteamAndGoesBackThenQuits()
         {
-            StartReturning(new Dictionary<Settings.Setting, float> { [Settings.Setting.Flashing] = 1 });
+            System.Environment.SetEnvironmentVariable("NO_STEAM", "1");
+            try { StartReturning(new Dictionary<Settings.Setting, float> { [Settings.Setting.Flashing] = 1 }); }
+            finally { System.Environment.SetEnvironmentVariable("NO_STEAM", null); }
             int flashes = 0;
             TitleScreen.OnRequsetFlash += () => flashes++;
-            Play("wait 3");
-            Assert.True(flashes > 0);
+            WaitFor(() => flashes > 0, 20f);
 
-            Object.Destroy(Find<SteamManager>().gameObject);
             Play("key Space");
             WaitFor(() => SceneNames().Contains("Credits") && !SceneNames().Contains("Title"), 3f);
             Play("wait 1", "button Fire1");

@@ -57,11 +57,9 @@ namespace Tests
         protected void Drag(Vector3 from, Vector3 to)
         {
             MoveTo(from);
-            Input.Press("Fire1");
-            Engine.Frame();
+            Play("button Fire1 down");
             MoveTo(to);
-            Input.Release("Fire1");
-            Engine.Frame();
+            Play("button Fire1 up");
             Settle();
         }
 
@@ -194,12 +192,10 @@ namespace Tests
             Assert.Same(aces[0], ace.Stack);
 
             MoveTo(four.transform.position);
-            Input.Press("Fire1");
-            Engine.Frame();
+            Play("button Fire1 down");
             GameObject[] arrows = columns.Concat(aces).Select(a => Field<GameObject>(a, "hintArrow")).ToArray();
             Assert.Equal(new[] { "Column4Hint" }, arrows.Where(a => a.activeSelf).Select(a => a.name));
-            Input.Release("Fire1");
-            Engine.Frame();
+            Play("button Fire1 up");
             Settle();
             Assert.All(arrows, a => Assert.False(a.activeSelf));
 

@@ -38,8 +38,8 @@ namespace Host
         }
 
         /// <summary>
-        /// wait S | key NAME [S] | type TEXT | button NAME [S] | mouse DX DY | show | call TYPE.METHOD
-        /// | overlay; # starts a comment.
+        /// wait S | key NAME [S] | type TEXT | button NAME [S] | button NAME down|up | mouse DX DY | show
+        /// | call TYPE.METHOD | overlay; # starts a comment.
         /// </summary>
         public static void Execute(string line, TextWriter output)
         {
@@ -61,6 +61,8 @@ namespace Host
                     break;
                 case "button":
                     if (args.Length == 0) output.WriteLine("which button?");
+                    else if (args.Length > 1 && args[1] == "down") { Input.Press(args[0]); Engine.Frame(); }
+                    else if (args.Length > 1 && args[1] == "up") { Input.Release(args[0]); Engine.Frame(); }
                     else Press(args[0], Number(args, 1, 0));
                     break;
                 case "type":
