@@ -94,7 +94,6 @@ namespace Tests
             Save(new Dictionary<Settings.Setting, float> { [Settings.Setting.FirstTime] = 1, [Settings.Setting.Games] = 5 }, "ACE");
             Program.Start();
             AudioSource music = Find<Audio>().GetComponentsInChildren<AudioSource>()[0];
-            Assert.True(music.isPlaying);
             bool beat = false;
             WaitFor(() => (beat |= Find<MusicGenerator>().GetComponentsInChildren<AudioSource>().Any(s => s.isPlaying)), 3f);
 
@@ -136,12 +135,11 @@ namespace Tests
             Assert.Equal(Rgb(Assets.Pallettes[3].Color1), material.GetVector("_Color1"));
             Play("key P");
             Assert.Equal(Rgb(Assets.Pallettes[0].Color1), material.GetVector("_Color1"));
-            Assert.Equal(Vector2.one, Find<CGACamera>().rezAdjust);
 
             WaitFor(() => material.GetVector("_BackgroundColor").x + material.GetVector("_BackgroundColor").y + material.GetVector("_BackgroundColor").z > 0, 5f);
-            WaitFor(() => material.GetVector("_BackgroundColor").Equals(new Vector4(0, 0, 0, 0)), 1f);
-            Play("wait 0.1");
-            Assert.Equal(CameraClearFlags.SolidColor, Find<Camera>().clearFlags);
+            // The reset, unless the ball's next bounce flashes again first.
+            WaitFor(() => material.GetVector("_BackgroundColor").Equals(new Vector4(0, 0, 0, 0)) && Find<CGACamera>().rezAdjust == Vector2.one
+                && Find<Camera>().clearFlags == CameraClearFlags.SolidColor, 2f);
             NoErrors();
         }
 

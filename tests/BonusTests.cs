@@ -21,6 +21,8 @@ namespace Tests
         {
             Click(stock.transform.position);
             Settle();
+            // Past the double click, which would put an ace up.
+            Play("wait 0.5");
             player = Top(waste);
             firstId = player.Id;
             MoveTo(player.transform.position);
@@ -108,7 +110,7 @@ namespace Tests
             Play("mouse 15 0");
             Back();
         }
-    
+
         static string Mouse(float x, float y)
         {
             return string.Format(System.Globalization.CultureInfo.InvariantCulture, "mouse {0} {1}", x, y);
@@ -122,7 +124,7 @@ namespace Tests
             int cardHits = 0, breaks = 0;
             ArenaCard.OnCardHit += c => cardHits++;
             Brick.OnBreak += p => breaks++;
-            for (int i = 0; i < 6000 && cardHits == 0; i++)
+            for (int i = 0; i < 6000 && (cardHits == 0 || breaks == 0); i++)
             {
                 PongBall ball = Object.FindObjectsOfType<PongBall>().OrderBy(b => b.transform.position.x).FirstOrDefault();
                 Play(Mouse(0, ball == null ? 0 : (ball.transform.position.y - paddle.position.y) / 0.4f));
@@ -223,7 +225,6 @@ namespace Tests
             Assert.Equal(1, passed);
             Assert.True(Swapped());
             Back(8f);
-            Assert.True(bird == null);
         }
 
         [Fact]

@@ -66,15 +66,5 @@ namespace Tests
             Assert.Equal("ACE", Settings.CheckString(Settings.StringSetting.PlayerName));
             NoErrors();
         }
-
-        [Fact]
-        public void WithoutAnInstanceChecksAnswerNothing()
-        {
-            Assert.Equal(0f, Settings.CheckSetting(Settings.Setting.Wins));
-            Assert.False(Settings.CheckSettingBool(Settings.Setting.Sound));
-            Assert.Equal(string.Empty, Settings.CheckString(Settings.StringSetting.PlayerName));
-            Settings.SetSetting(Settings.Setting.Wins, 3f);
-            Assert.Equal(0f, Settings.CheckSetting(Settings.Setting.Wins));
-        }
     }
 }

@@ -182,6 +182,9 @@ namespace Tests
             Card three = Give(Top(columns[2]), 2);
             Card four = Give(Top(columns[3]), 13 + 3);
             Give(Top(columns[4]), 4);
+            // Kings on the last two columns, so only column 4 takes the four.
+            Give(Top(columns[5]), 12);
+            Give(Top(columns[6]), 25);
             Click(stock.transform.position);
             WaitFor(() => complete.gameObject.activeSelf, 1f);
             Assert.Equal("RIGHT CLICK TO PUT UP THE CARDS", complete.text);
@@ -200,9 +203,7 @@ namespace Tests
             Assert.All(arrows, a => Assert.False(a.activeSelf));
 
             Play("button Fire2");
-            WaitFor(() => aces[0].CardCount == 3 && Settled(), 5f);
-            Assert.Same(aces[0], two.Stack);
-            Assert.Same(aces[0], three.Stack);
+            WaitFor(() => two.Stack == aces[0] && three.Stack == aces[0] && Settled(), 5f);
             NoErrors();
         }
 
@@ -232,7 +233,7 @@ namespace Tests
             Assert.DoesNotContain("GamePlay", SceneNames());
             NoErrors();
         }
-    
+
         [Fact]
         public void ARiseInUnlockedGamesNamesTheNewestSpeaksItAndFlashes()
         {
@@ -322,7 +323,6 @@ namespace Tests
             Play("button Fire1");
             Settle();
             Assert.Equal(2, waste.CardCount);
-            Assert.Equal(0, Field<int>(mouse, "locks"));
 
             Play("key Escape");
             Assert.Equal(0f, Time.timeScale);

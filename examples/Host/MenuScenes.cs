@@ -189,7 +189,7 @@ namespace Host
             text.text = "{0} game{3} won\n{1} game{4} lost\n{2} hours played";
             stats.AddComponent<StatsDisplay>();
         }
-    
+
         /// <summary>The boards in turn, the time board first; any of Title's inputs goes back.</summary>
         static void LeaderBoard()
         {

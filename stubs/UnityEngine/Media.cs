@@ -1,14 +1,14 @@
 // Stand-in for Unity's rendering, audio and platform classes: Camera, Material, Shader, textures,
 // Graphics.Blit (draws nothing), SpriteRenderer, LineRenderer, AudioSource, AudioClip,
 // AudioSettings, ParticleSystem, WebCamTexture, Cursor, Application and Debug. Nothing is drawn or
-// heard: each keeps the state the scripts set so it can be read back.
+// heard: each keeps the state the scripts set that is read back.
 using System;
 using System.Collections.Generic;
 using System.IO;
 
 namespace UnityEngine
 {
-    public enum CameraClearFlags { Skybox = 1, SolidColor = 2, Depth = 3, Nothing = 4 }
+    public enum CameraClearFlags { Skybox = 1, SolidColor = 2, Nothing = 4 }
 
     public class Camera : Behaviour
     {
@@ -53,14 +53,12 @@ namespace UnityEngine
 
     public class Material : Object
     {
-        readonly Dictionary<string, float> floats = new Dictionary<string, float>();
         readonly Dictionary<string, Vector4> vectors = new Dictionary<string, Vector4>();
 
         public Material(Shader shader) { name = shader != null ? shader.name : string.Empty; }
 
         public Texture mainTexture { get; set; }
-        public void SetFloat(string propertyName, float value) { floats[propertyName] = value; }
-        public float GetFloat(string propertyName) { return floats.TryGetValue(propertyName, out float v) ? v : 0f; }
+        public void SetFloat(string propertyName, float value) { }
         public void SetVector(string propertyName, Vector4 value) { vectors[propertyName] = value; }
         public Vector4 GetVector(string propertyName) { return vectors.TryGetValue(propertyName, out Vector4 v) ? v : default; }
     }
@@ -88,13 +86,9 @@ namespace UnityEngine
         [SerializeField] private Vector3[] m_Positions = new Vector3[2];
         [SerializeField] private Material m_Material;
 
-        public Material material { get { return m_Material; } set { m_Material = value; } }
+        public Material material { get { return m_Material; } }
 
-        public int positionCount
-        {
-            get { return m_Positions.Length; }
-            set { Array.Resize(ref m_Positions, value); }
-        }
+        public int positionCount { set { Array.Resize(ref m_Positions, value); } }
 
         public void SetPosition(int index, Vector3 position) { m_Positions[index] = position; }
         public Vector3 GetPosition(int index) { return m_Positions[index]; }
@@ -168,18 +162,17 @@ namespace UnityEngine
         }
     }
 
-    public enum CursorLockMode { None, Locked, Confined }
+    public enum CursorLockMode { None, Locked }
 
+    /// <summary>No pointer is drawn: what the scripts set has nothing to act on.</summary>
     public static class Cursor
     {
-        public static bool visible { get; set; } = true;
-        public static CursorLockMode lockState { get; set; }
+        public static bool visible { set { } }
+        public static CursorLockMode lockState { set { } }
     }
 
     public struct Resolution
     {
-        public int width;
-        public int height;
     }
 
     public static class Application
@@ -207,6 +200,5 @@ namespace UnityEngine
     {
         public static void Log(object message) { Console.WriteLine(message == null ? "Null" : message.ToString()); }
         public static void LogError(object message) { Console.Error.WriteLine(message); }
-        public static void LogException(Exception exception) { Engine.LogException(exception); }
     }
 }

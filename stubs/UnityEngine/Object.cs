@@ -58,14 +58,7 @@ namespace UnityEngine
         /// <summary>The components of type T on active objects in the loaded scenes.</summary>
         public static T[] FindObjectsOfType<T>() where T : Object { return SceneManagement.SceneManager.AllComponents<T>().ToArray(); }
 
-        public static T Instantiate<T>(T original) where T : Object { return Cloner.Clone(original, null, null, null); }
-
         public static T Instantiate<T>(T original, Transform parent) where T : Object { return Cloner.Clone(original, parent, null, null); }
-
-        public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object
-        {
-            return Cloner.Clone(original, null, position, rotation);
-        }
 
         public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation, Transform parent) where T : Object
         {
@@ -86,8 +79,6 @@ namespace UnityEngine
         public int layer;
 
         public Transform transform { get; }
-
-        public GameObject() : this("New Game Object") { }
 
         public GameObject(string name)
         {
@@ -231,7 +222,7 @@ namespace UnityEngine
         [NonSerialized] internal readonly List<Transform> children = new List<Transform>();
 
         public Vector3 localPosition { get { return m_LocalPosition; } set { m_LocalPosition = value; } }
-        public Quaternion localRotation { get { return m_LocalRotation; } set { m_LocalRotation = value; } }
+        public Quaternion localRotation { set { m_LocalRotation = value; } }
         public Vector3 localScale { get { return m_LocalScale; } set { m_LocalScale = value; } }
         public int childCount { get { return children.Count; } }
         public Transform root { get { return parentTransform == null ? this : parentTransform.root; } }

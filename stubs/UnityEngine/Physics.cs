@@ -6,7 +6,7 @@ using System.Collections.Generic;
 
 namespace UnityEngine
 {
-    public enum QueryTriggerInteraction { UseGlobal, Ignore, Collide }
+    public enum QueryTriggerInteraction { Collide }
 
     public class Collider : Component
     {
@@ -39,7 +39,6 @@ namespace UnityEngine
             foreach (BoxCollider box in SceneManagement.SceneManager.AllComponents<BoxCollider>())
             {
                 if (!box.enabled || (layerMask & (1 << box.gameObject.layer)) == 0) continue;
-                if (box.isTrigger && queryTriggerInteraction == QueryTriggerInteraction.Ignore) continue;
                 Vector3 c = box.transform.TransformPoint(box.center);
                 Vector3 s = box.transform.lossyScale;
                 Vector3 half = new Vector3(Math.Abs(box.size.x * s.x), Math.Abs(box.size.y * s.y), Math.Abs(box.size.z * s.z)) / 2f;

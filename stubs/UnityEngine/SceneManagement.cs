@@ -16,7 +16,7 @@ namespace UnityEngine.SceneManagement
 {
     public enum LoadSceneMode { Single, Additive }
 
-    public enum UnloadSceneOptions { None, UnloadAllEmbeddedSceneObjects }
+    public enum UnloadSceneOptions { UnloadAllEmbeddedSceneObjects }
 
     internal sealed class SceneData
     {
@@ -74,12 +74,12 @@ namespace UnityEngine.SceneManagement
             return Queue(() => Load(sceneName, mode));
         }
 
-        public static AsyncOperation UnloadSceneAsync(Scene scene, UnloadSceneOptions options = UnloadSceneOptions.None)
+        public static AsyncOperation UnloadSceneAsync(Scene scene, UnloadSceneOptions options)
         {
             return Queue(() => Unload(scene.data));
         }
 
-        public static AsyncOperation UnloadSceneAsync(string sceneName, UnloadSceneOptions options = UnloadSceneOptions.None)
+        public static AsyncOperation UnloadSceneAsync(string sceneName, UnloadSceneOptions options)
         {
             return Queue(() => Unload(loaded.Find(s => s.name == sceneName)));
         }
