@@ -173,7 +173,7 @@ public class Audio : MonoBehaviour
 
     private void ClawMech_OnMove()
     {
-        playClip(mechWhirr, .9f, .1f);
+        playClip(mechWhirr, .9f, 1.1f);
     }
 
     private void Navigation_OnQuoteGo(string quote0, string quote1, float speed)
@@ -253,7 +253,7 @@ public class Audio : MonoBehaviour
 
     private void Navigator_OnGameEnd()
     {
-        playClip(getRad, false);
+        playClip(getUnrad, false);
     }
 
     public delegate void AudioRequestHandler();

@@ -45,7 +45,7 @@ public class FishingRod : MonoBehaviour
             yield return new WaitForSeconds(Random.Range(4, 10));
 
             //bob
-            for (int i = 0; i < Random.Range(1, 7); i++)
+            for (int i = 0, bobs = Random.Range(1, 7); i < bobs; i++)
             {
                 yield return new WaitForSeconds(Random.Range(0.3f, 1.4f));
                 bobber.Translate(Vector2.down * 0.2f);

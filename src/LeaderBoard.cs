@@ -57,6 +57,14 @@ public class LeaderBoard : MonoBehaviour
         }
     }
 
+    /// <summary>
+    /// A board that goes away while a fetch is pending drops its handler from the static event.
+    /// </summary>
+    private void OnDisable ()
+    {
+        SteamHandler.OnLeaderboardRetrieved -= SteamHandler_OnLeaderboardRetrieved;
+    }
+
     private void SteamHandler_OnLeaderboardRetrieved (List<SteamHandler.LeaderboardEntry> entries)
     {
         List<Entry> sorted = new List<Entry> ();

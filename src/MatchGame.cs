@@ -51,8 +51,8 @@ public class MatchGame : MonoBehaviour
         yield return new WaitForSeconds (1.5f);
         if (cardA.Id == cardB.Id)
         {
-            // A match ends the whole game at once; only the pair of minigame.Card counts as a
-            // match here.
+            // A match ends the whole game at once: the player's card becomes the matched face-down
+            // card. The pair of minigame.Card itself has no face-down card, so the card stays.
             minigame.CardSwap (cardA.Id);
             yield return new WaitForSeconds (0.5f);
             minigame.EndGame ();
@@ -84,9 +84,15 @@ public class MatchGame : MonoBehaviour
             {
                 cardIds[i + 2] = minigame.AvalableCards[i % Mathf.Min (minigame.AvalableCards.Count, 19)].Id;
             }
-            // Shuffles by comparing with random results. With no available cards the array is left
-            // unsorted and every other slot stays 0.
-            System.Array.Sort (cardIds, new RandomComparer ());
+            // Shuffles by swapping each slot with a random one at or before it. With no available
+            // cards the array is left unshuffled and every other slot stays 0.
+            for (int i = cardIds.Length - 1; i > 0; i--)
+            {
+                int j = Random.Range (0, i + 1);
+                int id = cardIds[i];
+                cardIds[i] = cardIds[j];
+                cardIds[j] = id;
+            }
         }
 
         yield return new WaitForSeconds (1.0f);

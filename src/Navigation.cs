@@ -421,7 +421,9 @@ public class Navigation : MonoBehaviour
         SceneManager.SetActiveScene(SceneManager.GetSceneByName(tableScene));
         if (fades)
             yield return StartCoroutine(FadeIn(CameraClearFlags.Skybox));
-        cr_nav = null;
+        // A close without fades runs inside Navigate, which clears cr_nav when it ends.
+        if (fades)
+            cr_nav = null;
     }
 
     private void showMessage(string msg)

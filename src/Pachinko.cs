@@ -56,9 +56,10 @@ public class Pachinko : MonoBehaviour
         minigame.Card.transform.localPosition = Vector3.zero;
         minigame.Card.transform.localRotation = Quaternion.identity;
         Header.gameObject.SetActive(false);
-        StartCoroutine(Shoot());
-        // Aim starts midway through AimRange, e.g. range (200, 600) starts at 400.
+        // Aim starts midway through AimRange, e.g. range (200, 600) starts at 400, before Shoot's
+        // first pass can fire.
         left = (AimRange.x + AimRange.y) / 2.0f;
+        StartCoroutine(Shoot());
     }
 
     void OnEnable()

@@ -104,7 +104,7 @@ public class RobotTTS : MonoBehaviour {
             }
         }
         // Every receiver, speaking or not, adopts the caller's priority and marks itself speaking.
-        // A later SpeakPh with p below that priority on any instance is then refused until a
+        // A later SpeakPh with p above that priority on any instance is then refused until a
         // global end event arrives.
         speaking = true;
         priority = p;
@@ -698,7 +698,7 @@ public class RobotTTS : MonoBehaviour {
                 result = result + "s-eh-v-eh-n-";
                 return 1;
             case "8":
-                result = result + "ay-t";
+                result = result + "ay-t-";
                 return 1;
             case "9":
                 result = result + "n-ah-ee-n-";
@@ -769,9 +769,9 @@ public class RobotTTS : MonoBehaviour {
     /// <param name="p">Speech with higher priority will interrupt all speech under the same tag of a lower priority.</param>
     /// <param name="text">Optional parameter to specify a readable version of the spoken text</param>
     public void SpeakPh(string s, float pitch, float pan, bool doGlitch, int p, string text = "") {
-        // New speech is refused only while this instance is speaking at a higher priority than p.
-        // An equal or higher p stops the current clip and coroutine. Note that the end events are
-        // not raised on this path.
+        // A lower p is a higher priority, as CaptionText ranks it. New speech is refused only while
+        // this instance is speaking at a lower p; an equal or lower p stops the current clip and
+        // coroutine. Note that the end events are not raised on this path.
         if (speaking && p <= priority) {
             if (crSpeech != null) { //forgive me for this
                 StopCoroutine(crSpeech);
@@ -839,7 +839,7 @@ public class RobotTTS : MonoBehaviour {
                     // most rolls give 0, and a hit gives 0 to 4 repeats of the current phoneme. A
                     // hit of 0 keeps glitching armed for the next roll.
                     glitch = Mathf.FloorToInt(UnityEngine.Random.Range(0f, 1.05f)) * UnityEngine.Random.Range(0, 5);
-                } else {
+                } else if (glitch > 0) {
                     if (onGlitch != null) {
                         onGlitch();
                     }

@@ -7,6 +7,8 @@ public class WebCamCapture : MonoBehaviour
     private void OnEnable()
     {
         Settings.OnGameSettingChange += Settings_OnGameSettingChange;
+        // Restarts the camera that OnDisable stopped, when the setting is on.
+        Start();
     }
 
     private void OnDisable()

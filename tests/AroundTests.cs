@@ -100,10 +100,13 @@ namespace Tests
             TMP_Text caption = Find<CaptionText>().GetComponent<TMP_Text>();
             WaitFor(() => caption.text == "Welcome back ACE");
             spoken.Clear();
+            int glitches = 0;
+            RobotTTS.onGlobalGlitch += () => glitches++;
             AudioSource voice = Find<RobotTTS>().GetComponent<AudioSource>();
             WaitFor(() => voice.clip != null && voice.clip.name == "w");
             WaitFor(() => caption.text == string.Empty, 5f);
             Assert.Equal("w eh l k ah m b ae k ay s", string.Join(" ", spoken.Where(p => p.Length > 0)));
+            Assert.Equal(0, glitches);
 
             Play("wait 1", "key T");
             WaitFor(() => !music.isPlaying, 2f);

@@ -82,6 +82,19 @@ namespace Tests
         }
 
         [Fact]
+        public void LeavingABonusGameForTitleRunsOneNavigationAtATime()
+        {
+            StartBonus("Mines");
+            Play("key T", "wait 0.3", "key T");
+            WaitFor(() => Find<TitleScreen>() != null, 3f);
+            TitleScreen title = Find<TitleScreen>();
+            Play("wait 3");
+            Assert.True(title != null);
+            Assert.Equal(new[] { "Main", "Title" }, SceneNames());
+            NoErrors();
+        }
+
+        [Fact]
         public void WithEveryGameSwitchedOffTheGameEndsAtOnce()
         {
             StartTable();
