@@ -108,10 +108,3 @@ public class MatchGame : MonoBehaviour
     }
 }
 
-class RandomComparer : UnityEngine.Object, System.Collections.Generic.IComparer<int>
-{
-    public int Compare (int x, int y)
-    {
-        return UnityEngine.Random.Range (-1, 2);
-    }
-}

@@ -419,11 +419,12 @@ public class Navigation : MonoBehaviour
             yield return null;
 
         SceneManager.SetActiveScene(SceneManager.GetSceneByName(tableScene));
-        if (fades)
-            yield return StartCoroutine(FadeIn(CameraClearFlags.Skybox));
         // A close without fades runs inside Navigate, which clears cr_nav when it ends.
         if (fades)
+        {
+            yield return StartCoroutine(FadeIn(CameraClearFlags.Skybox));
             cr_nav = null;
+        }
     }
 
     private void showMessage(string msg)
