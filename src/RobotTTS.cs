@@ -145,17 +145,17 @@ public class RobotTTS : MonoBehaviour {
     /// one-character fallback so that progress is always made.
     /// </summary>
     private int translate(string s, int index, ref string result) {
-        // These fragments are spliced into regexes as context. letter matches one or more vowels,
-        // next matches any run of consonants including none, vowel is a front vowel that softens C
-        // and G, and suffix is a common word ending.
-        string letter = "(A|E|I|O|U|Y)+";
-        string vowel = "(E|I|Y)";
-        string next = "(B|C|D|F|G|H|J|K|L|M|N|P|Q|R|S|T|V|W|X|Z)*";
-        string cons = "(B|C|D|F|G|H|J|K|L|M|N|P|Q|R|S|T|V|W|X|Z)";
-        string loud = "(B|V|D|G|J|L|M|N|R|W|Z)";
+        // These fragments are spliced into regexes as context. vowels matches one or more vowels,
+        // consonants any run of consonants including none, frontVowel a front vowel that softens C
+        // and G, and suffix a common word ending.
+        string vowels = "(A|E|I|O|U|Y)+";
+        string frontVowel = "(E|I|Y)";
+        string consonants = "(B|C|D|F|G|H|J|K|L|M|N|P|Q|R|S|T|V|W|X|Z)*";
+        string consonant = "(B|C|D|F|G|H|J|K|L|M|N|P|Q|R|S|T|V|W|X|Z)";
+        string voiced = "(B|V|D|G|J|L|M|N|R|W|Z)";
         string suffix = "(ER|E|ES|ED|ING|ELY)";
-        string phonable = "(S|C|G|Z|X|J|CH|SH)";
-        string rmelsish = "(T|S|R|D|L|Z|N|J|TH|CH|SH)";
+        string sibilant = "(S|C|G|Z|X|J|CH|SH)";
+        string coronal = "(T|S|R|D|L|Z|N|J|TH|CH|SH)";
         // Any character with no case, such as a comma, lowercase letter or apostrophe, is skipped
         // by default and emits nothing.
         switch (s.Substring(index, 1)) {
@@ -165,37 +165,37 @@ public class RobotTTS : MonoBehaviour {
                 if (res == 0) res = matchRule(ref result, s, index, "", "A", "\\s", "uh-"); //A
                 if (res == 0) res = matchRule(ref result, s, index, "\\s", "ARE", "\\s", "ah-r-"); //ARE
                 if (res == 0) res = matchRule(ref result, s, index, "\\s", "AR", "O", "uh-r-");
-                if (res == 0) res = matchRule(ref result, s, index, "", "AR", letter, "eh-r-");
-                if (res == 0) res = matchRule(ref result, s, index, "\\s" + cons, "AS", letter, "ay-s-");
+                if (res == 0) res = matchRule(ref result, s, index, "", "AR", vowels, "eh-r-");
+                if (res == 0) res = matchRule(ref result, s, index, "\\s" + consonant, "AS", vowels, "ay-s-");
                 if (res == 0) res = matchRule(ref result, s, index, "", "A", "WA", "uh-");
                 if (res == 0) res = matchRule(ref result, s, index, "", "AW", "", "aw-");
-                if (res == 0) res = matchRule(ref result, s, index, "\\s" + next, "ANY", "", "eh-n-ee-");
-                if (res == 0) res = matchRule(ref result, s, index, "", "A", cons + vowel + letter, "ay-");
-                if (res == 0) res = matchRule(ref result, s, index, letter + next, "ALLY", "", "uh-l-ee-");
-                if (res == 0) res = matchRule(ref result, s, index, "\\s", "AL", letter, "uh-l-");
+                if (res == 0) res = matchRule(ref result, s, index, "\\s" + consonants, "ANY", "", "eh-n-ee-");
+                if (res == 0) res = matchRule(ref result, s, index, "", "A", consonant + frontVowel + vowels, "ay-");
+                if (res == 0) res = matchRule(ref result, s, index, vowels + consonants, "ALLY", "", "uh-l-ee-");
+                if (res == 0) res = matchRule(ref result, s, index, "\\s", "AL", vowels, "uh-l-");
                 if (res == 0) res = matchRule(ref result, s, index, "", "AGAIN", "", "uh-g-eh-n-");
-                if (res == 0) res = matchRule(ref result, s, index, letter + next, "AG", "E", "ih-j-");
-                if (res == 0) res = matchRule(ref result, s, index, "", "A", cons + vowel + next + letter, "ae-");
-                if (res == 0) res = matchRule(ref result, s, index, "\\s" + next, "A", cons + vowel, "ay-");
+                if (res == 0) res = matchRule(ref result, s, index, vowels + consonants, "AG", "E", "ih-j-");
+                if (res == 0) res = matchRule(ref result, s, index, "", "A", consonant + frontVowel + consonants + vowels, "ae-");
+                if (res == 0) res = matchRule(ref result, s, index, "\\s" + consonants, "A", consonant + frontVowel, "ay-");
                 if (res == 0) res = matchRule(ref result, s, index, "\\s", "ARR", "", "uh-r-");
                 if (res == 0) res = matchRule(ref result, s, index, "", "ARR", "", "ae-r-");
-                if (res == 0) res = matchRule(ref result, s, index, "\\s" + next, "AR", "", "ah-r-");
+                if (res == 0) res = matchRule(ref result, s, index, "\\s" + consonants, "AR", "", "ah-r-");
                 if (res == 0) res = matchRule(ref result, s, index, "", "AR", "\\s", "eh-r");
                 if (res == 0) res = matchRule(ref result, s, index, "", "AR", "", "ah-r");
                 if (res == 0) res = matchRule(ref result, s, index, "", "AIR", "", "eh-r-");
                 if (res == 0) res = matchRule(ref result, s, index, "", "AI", "", "ay-");
                 if (res == 0) res = matchRule(ref result, s, index, "", "AY", "", "ay-");
                 if (res == 0) res = matchRule(ref result, s, index, "", "AU", "", "aw-");
-                if (res == 0) res = matchRule(ref result, s, index, letter + next, "AL", "\\s", "uh-l-");
-                if (res == 0) res = matchRule(ref result, s, index, letter + next, "ALS", "\\s", "uh-l-z-");
+                if (res == 0) res = matchRule(ref result, s, index, vowels + consonants, "AL", "\\s", "uh-l-");
+                if (res == 0) res = matchRule(ref result, s, index, vowels + consonants, "ALS", "\\s", "uh-l-z-");
                 if (res == 0) res = matchRule(ref result, s, index, "", "ALK", "", "aw-k-");
-                if (res == 0) res = matchRule(ref result, s, index, "", "AL", cons + "", "aw-l-");
-                if (res == 0) res = matchRule(ref result, s, index, "\\s" + next, "ABLE", "", "ay-b-uh-l-");
+                if (res == 0) res = matchRule(ref result, s, index, "", "AL", consonant + "", "aw-l-");
+                if (res == 0) res = matchRule(ref result, s, index, "\\s" + consonants, "ABLE", "", "ay-b-uh-l-");
                 // Rules only return a non-zero length on a match. A later rule for a prefix of an
                 // earlier one, such as "ABLE" after the word-initial "ABLE", only runs when the
                 // earlier context failed.
                 if (res == 0) res = matchRule(ref result, s, index, "", "ABLE", "", "uh-b-uh-l-");
-                if (res == 0) res = matchRule(ref result, s, index, "", "ANG", vowel, "ay-n-j-");
+                if (res == 0) res = matchRule(ref result, s, index, "", "ANG", frontVowel, "ay-n-j-");
                 if (res == 0) res = matchRule(ref result, s, index, "\\sC", "ATHE", "\\s", "ae-th-ee-");
                 if (res == 0) {
                     result += "ae-";
@@ -205,10 +205,10 @@ public class RobotTTS : MonoBehaviour {
             case "B":
                 res = 0;
                 //RULES
-                if (res == 0) res = matchRule(ref result, s, index, "\\s", "BE", cons + letter, "b-ih-");
+                if (res == 0) res = matchRule(ref result, s, index, "\\s", "BE", consonant + vowels, "b-ih-");
                 if (res == 0) res = matchRule(ref result, s, index, "", "BEING", "", "b-ee-ih-n-g-");
                 if (res == 0) res = matchRule(ref result, s, index, "\\s", "BOTH", "\\s", "b-oh-th-");
-                if (res == 0) res = matchRule(ref result, s, index, "\\s", "BUS", letter, "b-ih-z-");
+                if (res == 0) res = matchRule(ref result, s, index, "\\s", "BUS", vowels, "b-ih-z-");
                 if (res == 0) res = matchRule(ref result, s, index, "", "BUIL", "", "b-ih-l-");
                 // A doubled letter emits nothing for the first copy. The second copy is then
                 // handled by the normal rules, so "BB" sounds once. Similar empty-phoneme rules
@@ -222,14 +222,14 @@ public class RobotTTS : MonoBehaviour {
             case "C":
                 res = 0;
                 //RULES
-                if (res == 0) res = matchRule(ref result, s, index, "\\s", "CH", cons, "k-");
-                if (res == 0) res = matchRule(ref result, s, index, cons + "E", "CH", "", "k-");
+                if (res == 0) res = matchRule(ref result, s, index, "\\s", "CH", consonant, "k-");
+                if (res == 0) res = matchRule(ref result, s, index, consonant + "E", "CH", "", "k-");
                 if (res == 0) res = matchRule(ref result, s, index, "", "CH", "", "ch-");
-                if (res == 0) res = matchRule(ref result, s, index, "\\s", "CI", letter, "s-ah-ee-");
+                if (res == 0) res = matchRule(ref result, s, index, "\\s", "CI", vowels, "s-ah-ee-");
                 if (res == 0) res = matchRule(ref result, s, index, "", "CI", "A", "sh-");
                 if (res == 0) res = matchRule(ref result, s, index, "", "CI", "O", "sh-");
                 if (res == 0) res = matchRule(ref result, s, index, "", "CI", "EN", "sh-");
-                if (res == 0) res = matchRule(ref result, s, index, "", "C", vowel, "s-");
+                if (res == 0) res = matchRule(ref result, s, index, "", "C", frontVowel, "s-");
                 if (res == 0) res = matchRule(ref result, s, index, "", "CK", "", "k-");
                 if (res == 0) res = matchRule(ref result, s, index, "", "COM", suffix, "k-ah-m-");
                 if (res == 0) {
@@ -240,10 +240,10 @@ public class RobotTTS : MonoBehaviour {
             case "D":
                 res = 0;
                 //RULES
-                if (res == 0) res = matchRule(ref result, s, index, letter + next, "DED", "\\s", "d-ih-d-");
-                if (res == 0) res = matchRule(ref result, s, index, loud + "E", "D", "\\s", "d-");
-                if (res == 0) res = matchRule(ref result, s, index, letter + cons + next + "E", "D", "\\s", "t-");
-                if (res == 0) res = matchRule(ref result, s, index, "\\s", "DE", cons + letter, "d-ih-");
+                if (res == 0) res = matchRule(ref result, s, index, vowels + consonants, "DED", "\\s", "d-ih-d-");
+                if (res == 0) res = matchRule(ref result, s, index, voiced + "E", "D", "\\s", "d-");
+                if (res == 0) res = matchRule(ref result, s, index, vowels + consonant + consonants + "E", "D", "\\s", "t-");
+                if (res == 0) res = matchRule(ref result, s, index, "\\s", "DE", consonant + vowels, "d-ih-");
                 if (res == 0) res = matchRule(ref result, s, index, "\\s", "DO", "\\s", "d-oo-");
                 if (res == 0) res = matchRule(ref result, s, index, "\\s", "DOES", "", "d-uh-z-");
                 if (res == 0) res = matchRule(ref result, s, index, "\\s", "DOING", "", "d-oo-ih-n-g");
@@ -258,35 +258,35 @@ public class RobotTTS : MonoBehaviour {
             case "E":
                 res = 0;
                 //RULES
-                if (res == 0) res = matchRule(ref result, s, index, letter + next, "E", "\\s", "");
-                if (res == 0) res = matchRule(ref result, s, index, "'" + cons + next, "E", "\\s", "");
-                if (res == 0) res = matchRule(ref result, s, index, "\\s" + next, "E", "\\s", "ee-");
-                if (res == 0) res = matchRule(ref result, s, index, letter, "ED", "\\s", "d-");
-                if (res == 0) res = matchRule(ref result, s, index, letter + next, "E", "D\\s", "");
+                if (res == 0) res = matchRule(ref result, s, index, vowels + consonants, "E", "\\s", "");
+                if (res == 0) res = matchRule(ref result, s, index, "'" + consonant + consonants, "E", "\\s", "");
+                if (res == 0) res = matchRule(ref result, s, index, "\\s" + consonants, "E", "\\s", "ee-");
+                if (res == 0) res = matchRule(ref result, s, index, vowels, "ED", "\\s", "d-");
+                if (res == 0) res = matchRule(ref result, s, index, vowels + consonants, "E", "D\\s", "");
                 if (res == 0) res = matchRule(ref result, s, index, "", "EV", "ER", "eh-v-");
                 if (res == 0) res = matchRule(ref result, s, index, "\\sEL", "EVEN", "", "eh-v-eh-n-");
                 if (res == 0) res = matchRule(ref result, s, index, "\\sS", "EVEN", "", "eh-v-eh-n-");
-                if (res == 0) res = matchRule(ref result, s, index, "", "E", cons + suffix, "ee-");
+                if (res == 0) res = matchRule(ref result, s, index, "", "E", consonant + suffix, "ee-");
                 if (res == 0) res = matchRule(ref result, s, index, "", "E", "PH" + suffix, "ee-");
-                if (res == 0) res = matchRule(ref result, s, index, "", "ERI", letter, "ee-r-ee-");
-                if (res == 0) res = matchRule(ref result, s, index, letter + next, "ER", "", "eh-r-");
-                if (res == 0) res = matchRule(ref result, s, index, "", "ER", letter, "eh-r");
+                if (res == 0) res = matchRule(ref result, s, index, "", "ERI", vowels, "ee-r-ee-");
+                if (res == 0) res = matchRule(ref result, s, index, vowels + consonants, "ER", "", "eh-r-");
+                if (res == 0) res = matchRule(ref result, s, index, "", "ER", vowels, "eh-r");
                 if (res == 0) res = matchRule(ref result, s, index, "", "ER", "", "eh-r-");
                 if (res == 0) res = matchRule(ref result, s, index, "\\s", "EVEN", "", "ee-v-eh-n-");
-                if (res == 0) res = matchRule(ref result, s, index, letter + next, "E", "W", "");
-                if (res == 0) res = matchRule(ref result, s, index, rmelsish, "EW", "", "oo-");
+                if (res == 0) res = matchRule(ref result, s, index, vowels + consonants, "E", "W", "");
+                if (res == 0) res = matchRule(ref result, s, index, coronal, "EW", "", "oo-");
                 if (res == 0) res = matchRule(ref result, s, index, "", "EW", "", "y-oo-");
                 if (res == 0) res = matchRule(ref result, s, index, "", "E", "O", "ee-");
-                if (res == 0) res = matchRule(ref result, s, index, letter + next + phonable, "ES", "\\s", "ih-z-");
-                if (res == 0) res = matchRule(ref result, s, index, letter + next, "E", "S\\s", "");
-                if (res == 0) res = matchRule(ref result, s, index, letter + next, "ELY", "", "l-ee-");
-                if (res == 0) res = matchRule(ref result, s, index, letter + next, "EMENT", "", "m-eh-n-t-");
+                if (res == 0) res = matchRule(ref result, s, index, vowels + consonants + sibilant, "ES", "\\s", "ih-z-");
+                if (res == 0) res = matchRule(ref result, s, index, vowels + consonants, "E", "S\\s", "");
+                if (res == 0) res = matchRule(ref result, s, index, vowels + consonants, "ELY", "", "l-ee-");
+                if (res == 0) res = matchRule(ref result, s, index, vowels + consonants, "EMENT", "", "m-eh-n-t-");
                 if (res == 0) res = matchRule(ref result, s, index, "", "EFUL", "", "f-u-l-");
                 if (res == 0) res = matchRule(ref result, s, index, "", "EE", "", "ee-");
                 if (res == 0) res = matchRule(ref result, s, index, "", "EARN", "", "eh-r-n-");
-                if (res == 0) res = matchRule(ref result, s, index, "\\s", "EAR", cons, "eh-r-");
+                if (res == 0) res = matchRule(ref result, s, index, "\\s", "EAR", consonant, "eh-r-");
                 if (res == 0) res = matchRule(ref result, s, index, "", "EAD", "", "eh-d-");
-                if (res == 0) res = matchRule(ref result, s, index, letter + next, "EA", "\\s", "ee-uh-");
+                if (res == 0) res = matchRule(ref result, s, index, vowels + consonants, "EA", "\\s", "ee-uh-");
                 if (res == 0) res = matchRule(ref result, s, index, "", "EA", "SU", "eh-");
                 if (res == 0) res = matchRule(ref result, s, index, "", "EA", "", "ee-");
                 if (res == 0) res = matchRule(ref result, s, index, "", "EIGH", "", "ay-");
@@ -313,14 +313,14 @@ public class RobotTTS : MonoBehaviour {
                 res = 0;
                 //RULES
                 if (res == 0) res = matchRule(ref result, s, index, "", "GIV", "", "g-ih-v-");
-                if (res == 0) res = matchRule(ref result, s, index, "\\s", "G", "I" + cons, "g-");
+                if (res == 0) res = matchRule(ref result, s, index, "\\s", "G", "I" + consonant, "g-");
                 if (res == 0) res = matchRule(ref result, s, index, "", "GE", "T", "g-eh-");
                 if (res == 0) res = matchRule(ref result, s, index, "SU", "GGES", "", "g-j-eh-s-");
                 if (res == 0) res = matchRule(ref result, s, index, "", "GG", "", "g-");
-                if (res == 0) res = matchRule(ref result, s, index, "\\sB" + letter, "G", "", "g-");
-                if (res == 0) res = matchRule(ref result, s, index, "", "G", vowel, "j-");
+                if (res == 0) res = matchRule(ref result, s, index, "\\sB" + vowels, "G", "", "g-");
+                if (res == 0) res = matchRule(ref result, s, index, "", "G", frontVowel, "j-");
                 if (res == 0) res = matchRule(ref result, s, index, "", "GREAT", "", "g-r-ay-t-");
-                if (res == 0) res = matchRule(ref result, s, index, letter, "GH", "", "");
+                if (res == 0) res = matchRule(ref result, s, index, vowels, "GH", "", "");
                 if (res == 0) {
                     result += "g-";
                     res = 1;
@@ -333,7 +333,7 @@ public class RobotTTS : MonoBehaviour {
                 if (res == 0) res = matchRule(ref result, s, index, "\\s", "HERE", "", "h-ee-r-");
                 if (res == 0) res = matchRule(ref result, s, index, "\\s", "HOUR", "", "ow-eh-r");
                 if (res == 0) res = matchRule(ref result, s, index, "", "HOW", "", "h-ow-");
-                if (res == 0) res = matchRule(ref result, s, index, "", "H", letter, "h-");
+                if (res == 0) res = matchRule(ref result, s, index, "", "H", vowels, "h-");
                 if (res == 0) {
                     result += "h-";
                     res = 1;
@@ -348,30 +348,30 @@ public class RobotTTS : MonoBehaviour {
                 if (res == 0) res = matchRule(ref result, s, index, "\\s", "I", "\\s", "ah-ee-");
                 if (res == 0) res = matchRule(ref result, s, index, "", "IN", "D", "ah-ee-n-");
                 if (res == 0) res = matchRule(ref result, s, index, "", "IER", "", "ee-r-");
-                if (res == 0) res = matchRule(ref result, s, index, letter + next + "R", "IED", "", "");
+                if (res == 0) res = matchRule(ref result, s, index, vowels + consonants + "R", "IED", "", "");
                 if (res == 0) res = matchRule(ref result, s, index, "", "IED", "\\s", "ah-ee-d-");
                 if (res == 0) res = matchRule(ref result, s, index, "", "IEN", "", "ee-eh-n-");
                 if (res == 0) res = matchRule(ref result, s, index, "", "IE", "T", "ah-ee-eh-");
-                if (res == 0) res = matchRule(ref result, s, index, "\\s" + next, "I", suffix, "ah-ee-");
+                if (res == 0) res = matchRule(ref result, s, index, "\\s" + consonants, "I", suffix, "ah-ee-");
                 if (res == 0) res = matchRule(ref result, s, index, "", "I", suffix, "ee-");
                 if (res == 0) res = matchRule(ref result, s, index, "", "IE", "", "ee-");
                 if (res == 0) res = matchRule(ref result, s, index, "N", "INE", "", "ah-ee-n-");
                 if (res == 0) res = matchRule(ref result, s, index, "T", "IME", "", "ah-ee-m-");
-                if (res == 0) res = matchRule(ref result, s, index, "", "I", cons + vowel + next + letter, "ih-");
-                if (res == 0) res = matchRule(ref result, s, index, "", "IR", letter, "ah-ee-r-");
+                if (res == 0) res = matchRule(ref result, s, index, "", "I", consonant + frontVowel + consonants + vowels, "ih-");
+                if (res == 0) res = matchRule(ref result, s, index, "", "IR", vowels, "ah-ee-r-");
                 if (res == 0) res = matchRule(ref result, s, index, "", "IS", suffix, "ah-ee-s-");
                 if (res == 0) res = matchRule(ref result, s, index, "", "IX", suffix, "ih-k-s-");
                 if (res == 0) res = matchRule(ref result, s, index, "", "IZ", suffix, "ah-ee-z-");
                 if (res == 0) res = matchRule(ref result, s, index, "", "I", "D" + suffix, "ah-ee-");
-                if (res == 0) res = matchRule(ref result, s, index, vowel + cons, "I", cons + vowel, "ih-");
+                if (res == 0) res = matchRule(ref result, s, index, frontVowel + consonant, "I", consonant + frontVowel, "ih-");
                 if (res == 0) res = matchRule(ref result, s, index, "", "I", "T" + suffix, "ah-ee-");
-                if (res == 0) res = matchRule(ref result, s, index, letter + cons + next, "I", cons + cons, "ih-");
-                if (res == 0) res = matchRule(ref result, s, index, "", "I", cons + vowel, "ah-ee-");
+                if (res == 0) res = matchRule(ref result, s, index, vowels + consonant + consonants, "I", consonant + consonant, "ih-");
+                if (res == 0) res = matchRule(ref result, s, index, "", "I", consonant + frontVowel, "ah-ee-");
                 if (res == 0) res = matchRule(ref result, s, index, "", "IR", "", "eh-r-");
                 if (res == 0) res = matchRule(ref result, s, index, "", "IGH", "", "ah-ee-");
                 if (res == 0) res = matchRule(ref result, s, index, "", "ILD", "", "ah-ee-l-d-");
                 if (res == 0) res = matchRule(ref result, s, index, "", "IGN", "", "ah-ee-n-");
-                if (res == 0) res = matchRule(ref result, s, index, "", "IGN", cons, "ah-ee-n-");
+                if (res == 0) res = matchRule(ref result, s, index, "", "IGN", consonant, "ah-ee-n-");
                 if (res == 0) res = matchRule(ref result, s, index, "", "IGN", suffix, "ah-ee-n-");
                 if (res == 0) res = matchRule(ref result, s, index, "", "IQUE", "", "ee-k-");
                 if (res == 0) {
@@ -399,9 +399,9 @@ public class RobotTTS : MonoBehaviour {
             case "L":
                 res = 0;
                 //RULES
-                if (res == 0) res = matchRule(ref result, s, index, "", "LO", "C" + letter, "l-oh");
+                if (res == 0) res = matchRule(ref result, s, index, "", "LO", "C" + vowels, "l-oh");
                 if (res == 0) res = matchRule(ref result, s, index, "L", "L", "", "");
-                if (res == 0) res = matchRule(ref result, s, index, letter + cons + next, "L", suffix, "uh-l-");
+                if (res == 0) res = matchRule(ref result, s, index, vowels + consonant + consonants, "L", suffix, "uh-l-");
                 if (res == 0) res = matchRule(ref result, s, index, "", "LEAD", "", "l-ee-d-");
                 if (res == 0) {
                     result += "l-";
@@ -421,9 +421,9 @@ public class RobotTTS : MonoBehaviour {
             case "N":
                 res = 0;
                 //RULES
-                if (res == 0) res = matchRule(ref result, s, index, "E", "NG", vowel, "n-j-");
+                if (res == 0) res = matchRule(ref result, s, index, "E", "NG", frontVowel, "n-j-");
                 if (res == 0) res = matchRule(ref result, s, index, "", "NG", "R", "n-g-");
-                if (res == 0) res = matchRule(ref result, s, index, "", "NG", letter, "n-g-");
+                if (res == 0) res = matchRule(ref result, s, index, "", "NG", vowels, "n-g-");
                 if (res == 0) res = matchRule(ref result, s, index, "", "NGL", suffix, "n-g-uh-l-");
                 if (res == 0) res = matchRule(ref result, s, index, "", "NG", "", "n-g-");
                 if (res == 0) res = matchRule(ref result, s, index, "", "NK", "", "n-k-");
@@ -440,23 +440,23 @@ public class RobotTTS : MonoBehaviour {
                 if (res == 0) res = matchRule(ref result, s, index, "", "OF", "\\s", "uh-v-");
                 if (res == 0) res = matchRule(ref result, s, index, "", "OROUGH", "", "eh-r-oh-");
                 if (res == 0) res = matchRule(ref result, s, index, "\\sF", "OR", "TY", "oh-r-");
-                if (res == 0) res = matchRule(ref result, s, index, letter + next, "OR", "\\s", "eh-r-");
-                if (res == 0) res = matchRule(ref result, s, index, letter + next, "ORS", "\\s", "eh-r-z-");
+                if (res == 0) res = matchRule(ref result, s, index, vowels + consonants, "OR", "\\s", "eh-r-");
+                if (res == 0) res = matchRule(ref result, s, index, vowels + consonants, "ORS", "\\s", "eh-r-z-");
                 if (res == 0) res = matchRule(ref result, s, index, "", "OR", "", "aw-r-");
                 if (res == 0) res = matchRule(ref result, s, index, "\\s", "ONE", "", "w-uh-n-");
                 if (res == 0) res = matchRule(ref result, s, index, "", "OW", "EL", "ow-");
                 if (res == 0) res = matchRule(ref result, s, index, "", "OW", "", "oh-");
                 if (res == 0) res = matchRule(ref result, s, index, "\\s", "OVER", "", "oh-v-eh-r-");
                 if (res == 0) res = matchRule(ref result, s, index, "", "OV", "", "uh-v-");
-                if (res == 0) res = matchRule(ref result, s, index, "", "O", cons + suffix, "oh-");
-                if (res == 0) res = matchRule(ref result, s, index, "", "O", cons + "EN", "oh-");
-                if (res == 0) res = matchRule(ref result, s, index, "", "O", cons + "I" + letter, "oh-");
+                if (res == 0) res = matchRule(ref result, s, index, "", "O", consonant + suffix, "oh-");
+                if (res == 0) res = matchRule(ref result, s, index, "", "O", consonant + "EN", "oh-");
+                if (res == 0) res = matchRule(ref result, s, index, "", "O", consonant + "I" + vowels, "oh-");
                 if (res == 0) res = matchRule(ref result, s, index, "", "OL", "D", "oh-l-");
                 if (res == 0) res = matchRule(ref result, s, index, "", "OUGHT", "", "ah-t-");
                 if (res == 0) res = matchRule(ref result, s, index, "", "OUGH", "", "uh-f-");
-                if (res == 0) res = matchRule(ref result, s, index, "\\s", "OU", cons + "L", "uh-");
+                if (res == 0) res = matchRule(ref result, s, index, "\\s", "OU", consonant + "L", "uh-");
                 if (res == 0) res = matchRule(ref result, s, index, "\\s", "OU", "", "ow-");
-                if (res == 0) res = matchRule(ref result, s, index, "H", "OU", "S" + letter, "ow-");
+                if (res == 0) res = matchRule(ref result, s, index, "H", "OU", "S" + vowels, "ow-");
                 if (res == 0) res = matchRule(ref result, s, index, "", "OUS", "", "uh-s-");
                 if (res == 0) res = matchRule(ref result, s, index, "\\sF", "OUR", "", "oh-r-");
                 if (res == 0) res = matchRule(ref result, s, index, "", "OUR", "", "aw-r-");
@@ -478,15 +478,15 @@ public class RobotTTS : MonoBehaviour {
                 if (res == 0) res = matchRule(ref result, s, index, "", "ON'T", "\\s", "oh-n-t-");
                 if (res == 0) res = matchRule(ref result, s, index, "C", "O", "N", "ah-");
                 if (res == 0) res = matchRule(ref result, s, index, "", "O", "NG", "ah-");
-                if (res == 0) res = matchRule(ref result, s, index, cons + next, "O", "N", "uh-");
+                if (res == 0) res = matchRule(ref result, s, index, consonant + consonants, "O", "N", "uh-");
                 if (res == 0) res = matchRule(ref result, s, index, "I", "ON", "", "uh-n-");
-                if (res == 0) res = matchRule(ref result, s, index, letter + next, "ON", "\\s", "uh-n-");
-                if (res == 0) res = matchRule(ref result, s, index, letter + cons, "ON", "", "uh-n-");
+                if (res == 0) res = matchRule(ref result, s, index, vowels + consonants, "ON", "\\s", "uh-n-");
+                if (res == 0) res = matchRule(ref result, s, index, vowels + consonant, "ON", "", "uh-n-");
                 if (res == 0) res = matchRule(ref result, s, index, "", "O", "ST", "oh-");
-                if (res == 0) res = matchRule(ref result, s, index, "", "OF", cons, "aw-f-");
+                if (res == 0) res = matchRule(ref result, s, index, "", "OF", consonant, "aw-f-");
                 if (res == 0) res = matchRule(ref result, s, index, "", "OTHER", "", "uh-th-eh-r-");
                 if (res == 0) res = matchRule(ref result, s, index, "", "OSS", "\\s", "aw-s-");
-                if (res == 0) res = matchRule(ref result, s, index, letter + cons + next, "OM", "\\s", "uh-m-");
+                if (res == 0) res = matchRule(ref result, s, index, vowels + consonant + consonants, "OM", "\\s", "uh-m-");
                 if (res == 0) {
                     result += "ah-";
                     res = 1;
@@ -518,7 +518,7 @@ public class RobotTTS : MonoBehaviour {
             case "R":
                 res = 0;
                 //RULES
-                if (res == 0) res = matchRule(ref result, s, index, "\\s", "RE", cons + letter, "r-ee-");
+                if (res == 0) res = matchRule(ref result, s, index, "\\s", "RE", consonant + vowels, "r-ee-");
                 if (res == 0) res = matchRule(ref result, s, index, "", "R", "R", "");
                 if (res == 0) {
                     result += "r-";
@@ -529,27 +529,27 @@ public class RobotTTS : MonoBehaviour {
                 res = 0;
                 //RULES
                 if (res == 0) res = matchRule(ref result, s, index, "", "SH", "", "sh-");
-                if (res == 0) res = matchRule(ref result, s, index, letter, "SION", "", "zh-uh-n-");
+                if (res == 0) res = matchRule(ref result, s, index, vowels, "SION", "", "zh-uh-n-");
                 if (res == 0) res = matchRule(ref result, s, index, "", "SOME", "", "s-ah-m-");
-                if (res == 0) res = matchRule(ref result, s, index, letter, "SUR", letter, "zh-eh-r-");
-                if (res == 0) res = matchRule(ref result, s, index, "", "SUR", letter, "sh-eh-r-");
-                if (res == 0) res = matchRule(ref result, s, index, letter, "SU", letter, "zh-oo-");
-                if (res == 0) res = matchRule(ref result, s, index, letter, "SSU", letter, "sh-oo-");
-                if (res == 0) res = matchRule(ref result, s, index, letter, "SED", "\\s", "z-d-");
-                if (res == 0) res = matchRule(ref result, s, index, letter, "S", letter, "z-");
+                if (res == 0) res = matchRule(ref result, s, index, vowels, "SUR", vowels, "zh-eh-r-");
+                if (res == 0) res = matchRule(ref result, s, index, "", "SUR", vowels, "sh-eh-r-");
+                if (res == 0) res = matchRule(ref result, s, index, vowels, "SU", vowels, "zh-oo-");
+                if (res == 0) res = matchRule(ref result, s, index, vowels, "SSU", vowels, "sh-oo-");
+                if (res == 0) res = matchRule(ref result, s, index, vowels, "SED", "\\s", "z-d-");
+                if (res == 0) res = matchRule(ref result, s, index, vowels, "S", vowels, "z-");
                 if (res == 0) res = matchRule(ref result, s, index, "", "SAID", "", "s-eh-d-");
-                if (res == 0) res = matchRule(ref result, s, index, cons, "SION", "", "sh-uh-n-");
+                if (res == 0) res = matchRule(ref result, s, index, consonant, "SION", "", "sh-uh-n-");
                 if (res == 0) res = matchRule(ref result, s, index, "", "S", "S", "");
-                if (res == 0) res = matchRule(ref result, s, index, loud, "S", "\\s", "z-");
-                if (res == 0) res = matchRule(ref result, s, index, letter + next + loud + "E", "S", "\\s", "z-");
-                if (res == 0) res = matchRule(ref result, s, index, letter + next + letter + letter, "S", "\\s", "z-");
-                if (res == 0) res = matchRule(ref result, s, index, letter + cons + next + letter, "S", "\\s", "s-");
+                if (res == 0) res = matchRule(ref result, s, index, voiced, "S", "\\s", "z-");
+                if (res == 0) res = matchRule(ref result, s, index, vowels + consonants + voiced + "E", "S", "\\s", "z-");
+                if (res == 0) res = matchRule(ref result, s, index, vowels + consonants + vowels + vowels, "S", "\\s", "z-");
+                if (res == 0) res = matchRule(ref result, s, index, vowels + consonant + consonants + vowels, "S", "\\s", "s-");
                 if (res == 0) res = matchRule(ref result, s, index, "U", "S", "\\s", "s-");
-                if (res == 0) res = matchRule(ref result, s, index, "\\s" + next + letter, "S", "\\s", "z-");
+                if (res == 0) res = matchRule(ref result, s, index, "\\s" + consonants + vowels, "S", "\\s", "z-");
                 if (res == 0) res = matchRule(ref result, s, index, "\\s", "SCH", "", "s-k-");
-                if (res == 0) res = matchRule(ref result, s, index, "", "S", "C" + vowel, "");
-                if (res == 0) res = matchRule(ref result, s, index, letter, "SM", "", "z-m-");
-                if (res == 0) res = matchRule(ref result, s, index, letter, "SN", "\\s", "z-un-n-");
+                if (res == 0) res = matchRule(ref result, s, index, "", "S", "C" + frontVowel, "");
+                if (res == 0) res = matchRule(ref result, s, index, vowels, "SM", "", "z-m-");
+                if (res == 0) res = matchRule(ref result, s, index, vowels, "SN", "\\s", "z-un-n-");
                 if (res == 0) {
                     result += "s-";
                     res = 1;
@@ -575,12 +575,12 @@ public class RobotTTS : MonoBehaviour {
                 if (res == 0) res = matchRule(ref result, s, index, "", "THOUGH", "\\s", "th-oh-");
                 if (res == 0) res = matchRule(ref result, s, index, "\\s", "THUS", "", "th-uh-s-");
                 if (res == 0) res = matchRule(ref result, s, index, "", "TH", "", "th-");
-                if (res == 0) res = matchRule(ref result, s, index, letter + next, "TED", "\\s", "t-ih-d-");
-                if (res == 0) res = matchRule(ref result, s, index, "S", "TI", letter + "N", "ch-");
+                if (res == 0) res = matchRule(ref result, s, index, vowels + consonants, "TED", "\\s", "t-ih-d-");
+                if (res == 0) res = matchRule(ref result, s, index, "S", "TI", vowels + "N", "ch-");
                 if (res == 0) res = matchRule(ref result, s, index, "", "TI", "O", "sh-");
                 if (res == 0) res = matchRule(ref result, s, index, "", "TI", "A", "t-");
                 if (res == 0) res = matchRule(ref result, s, index, "", "TIEN", "", "sh-uh-n-");
-                if (res == 0) res = matchRule(ref result, s, index, "", "TUR", letter, "ch-eh-r-");
+                if (res == 0) res = matchRule(ref result, s, index, "", "TUR", vowels, "ch-eh-r-");
                 if (res == 0) res = matchRule(ref result, s, index, "", "TU", "A", "ch-oo-");
                 if (res == 0) res = matchRule(ref result, s, index, "\\s", "TWO", "", "t-oo-");
                 if (res == 0) res = matchRule(ref result, s, index, "", "T", "T", "");
@@ -595,18 +595,18 @@ public class RobotTTS : MonoBehaviour {
                 if (res == 0) res = matchRule(ref result, s, index, "\\s", "UN", "I", "y-oo-n-");
                 if (res == 0) res = matchRule(ref result, s, index, "\\s", "UN", "", "uh-n-");
                 if (res == 0) res = matchRule(ref result, s, index, "\\s", "UPON", "", "uh-p-aw-n-");
-                if (res == 0) res = matchRule(ref result, s, index, rmelsish, "UR", letter, "eh-r-");
-                if (res == 0) res = matchRule(ref result, s, index, "", "UR", letter, "y-eh-r-");
+                if (res == 0) res = matchRule(ref result, s, index, coronal, "UR", vowels, "eh-r-");
+                if (res == 0) res = matchRule(ref result, s, index, "", "UR", vowels, "y-eh-r-");
                 if (res == 0) res = matchRule(ref result, s, index, "", "UR", "", "eh-r-");
-                if (res == 0) res = matchRule(ref result, s, index, "", "U", cons + "\\s", "uh-");
-                if (res == 0) res = matchRule(ref result, s, index, "", "U", cons + cons, "uh-");
+                if (res == 0) res = matchRule(ref result, s, index, "", "U", consonant + "\\s", "uh-");
+                if (res == 0) res = matchRule(ref result, s, index, "", "U", consonant + consonant, "uh-");
                 if (res == 0) res = matchRule(ref result, s, index, "", "UY", "", "i");
-                if (res == 0) res = matchRule(ref result, s, index, "\\sG", "U", letter, "");
+                if (res == 0) res = matchRule(ref result, s, index, "\\sG", "U", vowels, "");
                 if (res == 0) res = matchRule(ref result, s, index, "G", "U", suffix, "");
-                if (res == 0) res = matchRule(ref result, s, index, "G", "U", letter, "w-");
-                if (res == 0) res = matchRule(ref result, s, index, letter + "N", "U", "", "y-oo-");
-                if (res == 0) res = matchRule(ref result, s, index, rmelsish, "UI", "", "oo-");
-                if (res == 0) res = matchRule(ref result, s, index, rmelsish, "U", "", "oo-");
+                if (res == 0) res = matchRule(ref result, s, index, "G", "U", vowels, "w-");
+                if (res == 0) res = matchRule(ref result, s, index, vowels + "N", "U", "", "y-oo-");
+                if (res == 0) res = matchRule(ref result, s, index, coronal, "UI", "", "oo-");
+                if (res == 0) res = matchRule(ref result, s, index, coronal, "U", "", "oo-");
                 if (res == 0) {
                     result += "y-oo-";
                     res = 1;
@@ -655,12 +655,12 @@ public class RobotTTS : MonoBehaviour {
                 if (res == 0) res = matchRule(ref result, s, index, "\\s", "YOU", "", "y-oo-");
                 if (res == 0) res = matchRule(ref result, s, index, "\\s", "YES", "", "y-eh-s-");
                 if (res == 0) res = matchRule(ref result, s, index, "\\s", "Y", "", "y-");
-                if (res == 0) res = matchRule(ref result, s, index, letter + cons + next, "Y", "\\s", "ee-");
-                if (res == 0) res = matchRule(ref result, s, index, letter + cons + next, "Y", "I", "ee-");
-                if (res == 0) res = matchRule(ref result, s, index, "\\s" + next, "Y", "\\s", "ah-ee-");
-                if (res == 0) res = matchRule(ref result, s, index, "\\s" + next, "Y", letter, "ah-ee-");
-                if (res == 0) res = matchRule(ref result, s, index, "\\s" + next, "Y", cons + vowel + next + letter, "ih-");
-                if (res == 0) res = matchRule(ref result, s, index, "\\s" + next, "Y", cons + letter, "ah-ee-");
+                if (res == 0) res = matchRule(ref result, s, index, vowels + consonant + consonants, "Y", "\\s", "ee-");
+                if (res == 0) res = matchRule(ref result, s, index, vowels + consonant + consonants, "Y", "I", "ee-");
+                if (res == 0) res = matchRule(ref result, s, index, "\\s" + consonants, "Y", "\\s", "ah-ee-");
+                if (res == 0) res = matchRule(ref result, s, index, "\\s" + consonants, "Y", vowels, "ah-ee-");
+                if (res == 0) res = matchRule(ref result, s, index, "\\s" + consonants, "Y", consonant + frontVowel + consonants + vowels, "ih-");
+                if (res == 0) res = matchRule(ref result, s, index, "\\s" + consonants, "Y", consonant + vowels, "ah-ee-");
                 if (res == 0) {
                     result += "ih-";
                     res = 1;
