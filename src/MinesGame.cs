@@ -37,7 +37,7 @@ public class MinesGame : MonoBehaviour
 
     private void OnEnable()
     {
-        mouse.OnLeftClick += Mouse_OnFlip;
+        mouse.OnLeftClick += Mouse_OnLeftClick;
         mouse.OnRightClick += Mouse_OnRightClick;
     }
 
@@ -59,11 +59,11 @@ public class MinesGame : MonoBehaviour
 
     private void OnDisable()
     {
-        mouse.OnLeftClick -= Mouse_OnFlip;
+        mouse.OnLeftClick -= Mouse_OnLeftClick;
         mouse.OnRightClick -= Mouse_OnRightClick;
     }
 
-    private void Mouse_OnFlip(GameObject go)
+    private void Mouse_OnLeftClick(GameObject go)
     {
         for (int i = 0; i < tiles.GetLength(0);i++)
         {

@@ -67,14 +67,14 @@ public class Pachinko : MonoBehaviour
         target.OnHit += Target_OnHit;
         for (int i = 0; i < spinners.Length; ++i)
         {
-            spinners[i].OnChange += PachinkoGate_OnChange;
+            spinners[i].OnChange += Spin_OnChange;
         }
     }
 
     /// <summary>
     /// Each spinner that stops pays 5; the header shows only while every spinner is stopped.
     /// </summary>
-    private void PachinkoGate_OnChange(bool on)
+    private void Spin_OnChange(bool on)
     {
         if (!on)
         {
@@ -105,7 +105,7 @@ public class Pachinko : MonoBehaviour
         target.OnHit -= Target_OnHit;
         for (int i = 0; i < spinners.Length; ++i)
         {
-            spinners[i].OnChange -= PachinkoGate_OnChange;
+            spinners[i].OnChange -= Spin_OnChange;
         }
     }
 

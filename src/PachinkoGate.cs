@@ -20,11 +20,11 @@ public class PachinkoGate : MonoBehaviour
     {
         for (int i = 0; i < spinners.Length; ++i)
         {
-            spinners[i].OnChange += PachinkoGate_OnChange;
+            spinners[i].OnChange += Spin_OnChange;
         }
     }
 
-    private void PachinkoGate_OnChange(bool on)
+    private void Spin_OnChange(bool on)
     {
         bool anyOn = false;
         for (int i = 0; i < spinners.Length; ++i)
@@ -73,7 +73,7 @@ public class PachinkoGate : MonoBehaviour
     {
         for (int i = 0; i < spinners.Length; ++i)
         {
-            spinners[i].OnChange -= PachinkoGate_OnChange;
+            spinners[i].OnChange -= Spin_OnChange;
         }
     }
 }

@@ -22,7 +22,7 @@ public class PongArena : MonoBehaviour
         minig = GetComponent<Minigame>();
     }
 
-    private void Brick_OnBreak(Vector2 position)
+    private void Brick_OnMultiBalll(Vector2 position)
     {
         PongBall pb = Instantiate(pf_ball, transform);
         pb.transform.localPosition = position;
@@ -37,13 +37,13 @@ public class PongArena : MonoBehaviour
 
     void OnEnable()
     {
-        Brick.OnMultiBalll += Brick_OnBreak;
+        Brick.OnMultiBalll += Brick_OnMultiBalll;
         ArenaCard.OnCardHit += OnCardHit;
     }
 
     void OnDisable()
     {
-        Brick.OnMultiBalll -= Brick_OnBreak;
+        Brick.OnMultiBalll -= Brick_OnMultiBalll;
         ArenaCard.OnCardHit -= OnCardHit;
     }
 
