@@ -145,15 +145,15 @@ public class CardStack : MonoBehaviour
         // Starts slightly in front so the moving card draws over the others.
         Vector3 initPosition = new Vector3(c.transform.localPosition.x, c.transform.localPosition.y, -0.1f);
         // Duration grows with distance; a 5-unit move lasts 0.325 s.
-        float distance = Vector3.Distance(initPosition, targetPosition) * 0.065f;
+        float duration = Vector3.Distance(initPosition, targetPosition) * 0.065f;
         // Only a lone card travelling more than 0.2 s spins, two full turns.
-        float spin = c.transform.childCount < 2 && distance > 0.2f ? 720 : 0;
+        float spin = c.transform.childCount < 2 && duration > 0.2f ? 720 : 0;
         float t = 0;
-        while (t < distance)
+        while (t < duration)
         {
             t += Time.deltaTime;
-            c.transform.localPosition = Vector3.Lerp(initPosition, targetPosition, t / distance);
-            c.cardBody.transform.localRotation = Quaternion.Euler(0, 0, (t / distance) * spin);
+            c.transform.localPosition = Vector3.Lerp(initPosition, targetPosition, t / duration);
+            c.cardBody.transform.localRotation = Quaternion.Euler(0, 0, (t / duration) * spin);
             yield return null;
         }
         c.transform.localPosition = targetPosition;
@@ -276,9 +276,9 @@ public class CardStack : MonoBehaviour
         if (acceptsAcendingLikes)
         {
             // The held card plus any cards on it; more than one disqualifies foundation moves.
-            Card[] cst = c.GetComponentsInChildren<Card>();
-            if (cst.Length == 1 && cards.Count == 0 && c.Value == 0) { return true; } //only one card, no cards on stack and that one is an ace
-            if (cst.Length == 1 && cards.Count > 0 && cards[cards.Count - 1].Value - c.Value == -1 && cards[cards.Count - 1].SuitId == c.SuitId) { return true; } //only one held card, stack not empty, held is one above stack and the same suit
+            Card[] held = c.GetComponentsInChildren<Card>();
+            if (held.Length == 1 && cards.Count == 0 && c.Value == 0) { return true; } //only one card, no cards on stack and that one is an ace
+            if (held.Length == 1 && cards.Count > 0 && cards[cards.Count - 1].Value - c.Value == -1 && cards[cards.Count - 1].SuitId == c.SuitId) { return true; } //only one held card, stack not empty, held is one above stack and the same suit
         }
         return false;
     }

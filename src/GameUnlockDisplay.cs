@@ -19,9 +19,9 @@ public class GameUnlockDisplay : MonoBehaviour
         // Unlocked count = 3 + max(wins, whole half-hours of Time), capped at the scene count; for
         // example, Time 2.6 gives 5, so 8 games.
         int wins = Mathf.RoundToInt(Settings.CheckSetting(Settings.Setting.Wins));
-        int time = Mathf.FloorToInt(Settings.CheckSetting(Settings.Setting.Time) * 2);
+        int halfHours = Mathf.FloorToInt(Settings.CheckSetting(Settings.Setting.Time) * 2);
 
-        int maxGames = Mathf.Min(games.gameScenes.Length, 3 + Mathf.Max(wins,time));
+        int maxGames = Mathf.Min(games.gameScenes.Length, 3 + Mathf.Max(wins, halfHours));
         while (true)
         {
             // Checked every 30 s; only a rise in the count is announced.
@@ -29,12 +29,12 @@ public class GameUnlockDisplay : MonoBehaviour
 
 
             wins = Mathf.RoundToInt(Settings.CheckSetting(Settings.Setting.Wins));
-            time = Mathf.FloorToInt(Settings.CheckSetting(Settings.Setting.Time) * 2);
-            int newNames = Mathf.Min(games.gameScenes.Length, 3 + Mathf.Max(wins, time));
+            halfHours = Mathf.FloorToInt(Settings.CheckSetting(Settings.Setting.Time) * 2);
+            int newMaxGames = Mathf.Min(games.gameScenes.Length, 3 + Mathf.Max(wins, halfHours));
 
-            if (newNames > maxGames)
+            if (newMaxGames > maxGames)
             {
-                maxGames = newNames;
+                maxGames = newMaxGames;
                 // baseText must hold a {0} placeholder; it is filled with the last newly unlocked
                 // scene. A jump of several games names only the last.
                 text.text = string.Format(baseText, games.gameScenes[maxGames - 1]);

@@ -77,14 +77,14 @@ public class KeyCommands : MonoBehaviour
 
     /// <summary>
     /// A set bit in MinigameMask means the game is off, as CheckGameBit shows. Only unlocked games
-    /// can be toggled. Example: 2 wins and 1.6 hours gives hours = 3, so the limit is min(scene
+    /// can be toggled. Example: 2 wins and 1.6 hours gives halfHours = 3, so the limit is min(scene
     /// count, 3 + 3) = 6 games.
     /// </summary>
     private void ToggleGame (int v)
     {
         int wins = Mathf.RoundToInt (Settings.CheckSetting (Settings.Setting.Wins));
-        int hours = Mathf.FloorToInt (Settings.CheckSetting (Settings.Setting.Time) * 2.0f);
-        int maxGames = Mathf.Min (games.gameScenes.Length, 3 + Mathf.Max (wins, hours));
+        int halfHours = Mathf.FloorToInt (Settings.CheckSetting (Settings.Setting.Time) * 2.0f);
+        int maxGames = Mathf.Min (games.gameScenes.Length, 3 + Mathf.Max (wins, halfHours));
 
         if (v < maxGames)
         {
@@ -245,9 +245,9 @@ public class KeyCommands : MonoBehaviour
     {
         List<string> result = new List<string> ();
         int wins = Mathf.RoundToInt (Settings.CheckSetting (Settings.Setting.Wins));
-        int hours = Mathf.FloorToInt (Settings.CheckSetting (Settings.Setting.Time) * 2.0f);
+        int halfHours = Mathf.FloorToInt (Settings.CheckSetting (Settings.Setting.Time) * 2.0f);
         // Must match the limit in ToggleGame, so only games that can be toggled are listed.
-        int maxGames = Mathf.Min (games.gameScenes.Length, 3 + Mathf.Max (wins, hours));
+        int maxGames = Mathf.Min (games.gameScenes.Length, 3 + Mathf.Max (wins, halfHours));
         for (int i = 0; i < maxGames; i++)
         {
             result.Add ("[F" + (i + 2) + "] " + games.gameScenes[i] + CheckGameBit (i));

@@ -130,9 +130,9 @@ public class Navigation : MonoBehaviour
         // bit i in MinigameMask excludes scene i.
         modal = false;
         List<string> sceneList = new List<string>();
-        int totalGames = Mathf.RoundToInt(Settings.CheckSetting(Settings.Setting.Wins));
-        int timeGames = Mathf.FloorToInt(Settings.CheckSetting(Settings.Setting.Time)*2);
-        int maxGames = Mathf.Min(games.gameScenes.Length, 3 + Mathf.Max(totalGames, timeGames));
+        int wins = Mathf.RoundToInt(Settings.CheckSetting(Settings.Setting.Wins));
+        int halfHours = Mathf.FloorToInt(Settings.CheckSetting(Settings.Setting.Time)*2);
+        int maxGames = Mathf.Min(games.gameScenes.Length, 3 + Mathf.Max(wins, halfHours));
         for (int i = 0; i<maxGames;i++)
         {
             if ((Mathf.RoundToInt(Settings.CheckSetting(Settings.Setting.MinigameMask)) >> i & 1) == 0)

@@ -22,7 +22,7 @@ public class Pachinko : MonoBehaviour
     private PachinkoTarget target;
     private int Payout = 0;
     private List<Rigidbody2D> Balls;
-    private float left;
+    private float aim;
     private Minigame minigame;
 
     [SerializeField]
@@ -58,7 +58,7 @@ public class Pachinko : MonoBehaviour
         Header.gameObject.SetActive(false);
         // Aim starts midway through AimRange, e.g. range (200, 600) starts at 400, before Shoot's
         // first pass can fire.
-        left = (AimRange.x + AimRange.y) / 2.0f;
+        aim = (AimRange.x + AimRange.y) / 2.0f;
         StartCoroutine(Shoot());
     }
 
@@ -114,11 +114,11 @@ public class Pachinko : MonoBehaviour
     {
         // Moving the mouse right lowers the launch force; the factor 8 scales raw mouse delta
         // before the sensitivity setting.
-        left -= Input.GetAxis("Mouse X") * Time.deltaTime * 8f * Settings.CheckSetting(Settings.Setting.MouseSense);
-        left = Mathf.Clamp(left, AimRange.x, AimRange.y);
+        aim -= Input.GetAxis("Mouse X") * Time.deltaTime * 8f * Settings.CheckSetting(Settings.Setting.MouseSense);
+        aim = Mathf.Clamp(aim, AimRange.x, AimRange.y);
         // Power bar width is the aim's fraction of AimRange, e.g. 400 in (200, 600) gives 0.5;
         // equal ends would divide by zero.
-        power.localScale = new Vector3((left - AimRange.x) / (AimRange.y - AimRange.x), 1, 1);
+        power.localScale = new Vector3((aim - AimRange.x) / (AimRange.y - AimRange.x), 1, 1);
 
         // With sticky mouse on, each Fire1 release toggles continuous firing so the button need
         // not be held.
@@ -170,7 +170,7 @@ public class Pachinko : MonoBehaviour
                     pb.gameObject.SetActive(true);
                     // Force is multiplied by mass so launch speed does not depend on the prefab's
                     // mass.
-                    pb.AddForce(Vector2.up * left * pb.mass);
+                    pb.AddForce(Vector2.up * aim * pb.mass);
                     Balls.Add(pb);
                     BallCount--;
                     if (Payout > 0)

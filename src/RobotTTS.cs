@@ -738,11 +738,11 @@ public class RobotTTS : MonoBehaviour {
         if (midRule.Length == 0) return 0;
         // Min keeps the prefix in range when midRule runs past the end of the string. In that case
         // the "$"-anchored test simply fails instead of throwing.
-        string temp = input.Substring(0, Mathf.Min(index + midRule.Length, input.Length));
+        string pre = input.Substring(0, Mathf.Min(index + midRule.Length, input.Length));
         string post = input.Substring(index);
         // The pre-context has no "^" anchor, so it may match anywhere, as long as it ends just
         // before midRule ends.
-        if (System.Text.RegularExpressions.Regex.IsMatch(temp, preRule + midRule +"$")) {
+        if (System.Text.RegularExpressions.Regex.IsMatch(pre, preRule + midRule +"$")) {
             if (System.Text.RegularExpressions.Regex.IsMatch(post, "^" + midRule + postRule)){
                 result += phoneme;
                 return midRule.Length;

@@ -35,12 +35,12 @@ public class Table : MonoBehaviour
     {
         navigator = GetComponent<Navigator>();
         autoUpText = completeMsg.text;
-        List<CardStack> temp = new List<CardStack>();
-        temp.AddRange(aces);
-        temp.AddRange(columns);
+        List<CardStack> stacks = new List<CardStack>();
+        stacks.AddRange(aces);
+        stacks.AddRange(columns);
         // Aces come before columns in the shared list, so anything walking Stacks in order checks
         // the foundations first.
-        Stacks.Stacks = temp.ToArray();
+        Stacks.Stacks = stacks.ToArray();
     }
 
     IEnumerator Start()
@@ -51,9 +51,9 @@ public class Table : MonoBehaviour
         staticDeck.Deck = new List<Card>();
         for (int i = 0; i < 52; i++)
         {
-            Card temp = Instantiate(pf_Card, new Vector3(0, -7, 0), Quaternion.identity, transform);
-            temp.Initialze(i);
-            staticDeck.Deck.Add(temp);
+            Card card = Instantiate(pf_Card, new Vector3(0, -7, 0), Quaternion.identity, transform);
+            card.Initialze(i);
+            staticDeck.Deck.Add(card);
         }
 
         // Shuffles by sorting with a random comparer rather than by swapping cards.
