@@ -92,7 +92,7 @@ public class KeyCommands : MonoBehaviour
             // flipped, and the result is stored back.
             Settings.SetSetting (
                 Settings.Setting.MinigameMask,
-                (float) (Mathf.RoundToInt (Settings.CheckSetting (Settings.Setting.MinigameMask)) ^ (1 << v)));
+                Mathf.RoundToInt (Settings.CheckSetting (Settings.Setting.MinigameMask)) ^ (1 << v));
 
             Settings.SaveOptions ();
             if (OnModeChange != null)
@@ -120,7 +120,7 @@ public class KeyCommands : MonoBehaviour
                     int index = Mathf.FloorToInt (Settings.CheckSetting (Settings.Setting.Pallette) + 1) %
                         CGACamera.PalletteCount;
                     Settings.SetSetting (
-                        Settings.Setting.Pallette, (float) index);
+                        Settings.Setting.Pallette, index);
                     Settings.SaveOptions ();
                     navigator.Message (CGACam.SetPallette (index).PalletteName);
                 }

@@ -110,7 +110,7 @@ public class LeaderBoard : MonoBehaviour
         // Table 0 stores seconds and is shown as hours. Example: a score of 5400 is shown as 1.50
         // hours.
         if (tableIndex == 0)
-            return entry.Name + " ~ " + (((float) entry.Score) / 3600.0f).ToString ("0.00") + " hours";
+            return entry.Name + " ~ " + (entry.Score / 3600.0f).ToString ("0.00") + " hours";
         return entry.Name + " ~ " + entry.Score + ((entry.Score > 1) ? " games" : " game");
     }
 }

@@ -202,8 +202,7 @@ public class Navigation : MonoBehaviour
         // flow runs.
         if (!Settings.CheckSettingBool(Settings.Setting.FirstTime))
         {
-            AsyncOperation ao;
-            ao = SceneManager.LoadSceneAsync("Setup");
+            AsyncOperation ao = SceneManager.LoadSceneAsync("Setup");
             while (!ao.isDone)
                 yield return null;
         }
@@ -211,8 +210,7 @@ public class Navigation : MonoBehaviour
         {
             HelpDialog.SetOptions(keyCommands.GetOptions());
             quoteScreen = true;
-            AsyncOperation ao;
-            ao = SceneManager.LoadSceneAsync("Quote", LoadSceneMode.Additive);
+            AsyncOperation ao = SceneManager.LoadSceneAsync("Quote", LoadSceneMode.Additive);
             while (!ao.isDone)
                 yield return null;
 

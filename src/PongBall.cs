@@ -48,7 +48,7 @@ public class PongBall : MonoBehaviour
     private void OnTriggerEnter2D(Collider2D c)
     {
         PaddleControl pc = c.GetComponent<PaddleControl>();
-        if ((bool)pc)
+        if (pc)
         {
             // Paddle bounce angle follows the hit offset, e.g. 0.2 above centre gives (0.8, 0.2);
             // offsets past 1 make x negative.

@@ -131,10 +131,8 @@ public class RobotTTS : MonoBehaviour {
         s = " " + s + " "; // Beginning and trailing padding required for accurate use of anchors
         string result = "";
         int index = 0;
-        int found;
         while (index < s.Length) {
-            found = translate(s, index, ref result);
-            index += found;
+            index += translate(s, index, ref result);
         }
         return result;
     }
@@ -189,7 +187,7 @@ public class RobotTTS : MonoBehaviour {
                 if (res == 0) res = matchRule(ref result, s, index, vowels + consonants, "AL", "\\s", "uh-l-");
                 if (res == 0) res = matchRule(ref result, s, index, vowels + consonants, "ALS", "\\s", "uh-l-z-");
                 if (res == 0) res = matchRule(ref result, s, index, "", "ALK", "", "aw-k-");
-                if (res == 0) res = matchRule(ref result, s, index, "", "AL", consonant + "", "aw-l-");
+                if (res == 0) res = matchRule(ref result, s, index, "", "AL", consonant, "aw-l-");
                 if (res == 0) res = matchRule(ref result, s, index, "\\s" + consonants, "ABLE", "", "ay-b-uh-l-");
                 // Rules only return a non-zero length on a match. A later rule for a prefix of an
                 // earlier one, such as "ABLE" after the word-initial "ABLE", only runs when the

@@ -163,15 +163,9 @@ public class Settings : MonoBehaviour
     {
         if (__instance != null)
         {
-            string savePath;
-            string stringPath;
-            string gamesPath;
-
-            savePath = Application.persistentDataPath + Path.DirectorySeparatorChar + SETTINGS_FILE;
-
-            stringPath = Application.persistentDataPath + Path.DirectorySeparatorChar + STRING_SETTINGS_FILE;
-
-            gamesPath = Application.persistentDataPath + Path.DirectorySeparatorChar + GAMES_SETTINGS_FILE;
+            string savePath = Application.persistentDataPath + Path.DirectorySeparatorChar + SETTINGS_FILE;
+            string stringPath = Application.persistentDataPath + Path.DirectorySeparatorChar + STRING_SETTINGS_FILE;
+            string gamesPath = Application.persistentDataPath + Path.DirectorySeparatorChar + GAMES_SETTINGS_FILE;
 
             if (File.Exists(savePath))
             {

@@ -28,12 +28,11 @@ public class TwoButtonMouse : MonoBehaviour
 
     private void timeUpdate()
     {
-        float curTime = Time.timeSinceLevelLoad;
         // Play time is counted in hours: 90 seconds since the last click adds 0.025.
-        float T = (curTime - clickTime) / 3600f;
+        float passed = (Time.timeSinceLevelLoad - clickTime) / 3600f;
         // Caps a single addition at 400 hours.
-        T = Mathf.Min(T, 400);
-        Settings.IncrementStat(Settings.Setting.Time, T);
+        passed = Mathf.Min(passed, 400);
+        Settings.IncrementStat(Settings.Setting.Time, passed);
         // Resets the mark so each interval is counted only once.
         clickTime = Time.timeSinceLevelLoad;
     }
@@ -47,7 +46,7 @@ public class TwoButtonMouse : MonoBehaviour
                 timeUpdate();
                 RaycastHit hit;
                 // Casts along the cursor's forward axis over all layers and includes triggers.
-                if (Physics.Raycast(transform.position, transform.TransformDirection(Vector3.forward), out hit, Mathf.Infinity, ~0, QueryTriggerInteraction.Collide))
+                if (Physics.Raycast(transform.position, transform.TransformDirection(Vector3.forward), out hit, Mathf.Infinity, Physics.AllLayers, QueryTriggerInteraction.Collide))
                 {
                     GameObject go = hit.collider.gameObject;
                     if (go && OnLeftClick != null)
@@ -61,7 +60,7 @@ public class TwoButtonMouse : MonoBehaviour
             {
                 timeUpdate();
                 RaycastHit hit;
-                if (Physics.Raycast(transform.position, transform.TransformDirection(Vector3.forward), out hit, Mathf.Infinity, ~0, QueryTriggerInteraction.Collide))
+                if (Physics.Raycast(transform.position, transform.TransformDirection(Vector3.forward), out hit, Mathf.Infinity, Physics.AllLayers, QueryTriggerInteraction.Collide))
                 {
                     GameObject go = hit.collider.gameObject;
                     if (go && OnRightClick != null)
