@@ -227,7 +227,7 @@ public class MinesGame : MonoBehaviour
         for(int i = 0; i < tileObjs.Count; i++)
         {
             tileObjs[i].SetActive(true);
-            yield return new WaitForSeconds(0.01f); ;
+            yield return new WaitForSeconds(0.01f);
         }
 
         mouse.Locked = false;

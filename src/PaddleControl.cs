@@ -15,9 +15,7 @@ public class PaddleControl : MonoBehaviour
     public static event EnabledHandler OnDisabled;
 
     [SerializeField]
-    private bool
-
-    trackY = true;
+    private bool trackY = true;
 
     private void OnEnable()
     {
